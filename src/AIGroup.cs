@@ -59,7 +59,7 @@ public class AIGroup : NetworkBehaviour
 
 				unitSyncScript = unitObj.GetComponent<UnitSync>();
 				unitSyncScript.startPos = transform.position;
-				unitSyncScript.CallRpcSetStartPos(transform.position);
+				unitSyncScript.RpcSetStartPos(transform.position);
 
 				GiveGun();
 
@@ -93,7 +93,7 @@ public class AIGroup : NetworkBehaviour
 
 				unitSyncScript = unitObj.GetComponent<UnitSync>();
 				unitSyncScript.startPos = transform.position;
-				unitSyncScript.CallRpcSetStartPos(transform.position);
+				unitSyncScript.RpcSetStartPos(transform.position);
 
 				// The roll range grows with level. Levels 1-3 roll 0-79, so only Normal. Level 5
 				// rolls 0-99, so Normal or Green. Level 9 rolls 0-139, so Titan is possible.
@@ -113,17 +113,17 @@ public class AIGroup : NetworkBehaviour
 				if (randomMutant >= 0 && randomMutant < 80)
 				{
 					objectPool = GameObject.Find("/ObjectPool/ZombieNor2").GetComponent<ObjectPool>();
-					unitSyncScript.CallRpcSetMutantType("Normal");
+					unitSyncScript.RpcSetMutantType("Normal");
 				}
 				else if (randomMutant >= 80 && randomMutant < 110)
 				{
 					objectPool = GameObject.Find("/ObjectPool/ZombieGreen").GetComponent<ObjectPool>();
-					unitSyncScript.CallRpcSetMutantType("Green");
+					unitSyncScript.RpcSetMutantType("Green");
 				}
 				else if (randomMutant >= 110 && randomMutant < 150)
 				{
 					objectPool = GameObject.Find("/ObjectPool/ZombieNew").GetComponent<ObjectPool>();
-					unitSyncScript.CallRpcSetMutantType("Titan");
+					unitSyncScript.RpcSetMutantType("Titan");
 				}
 
 				obj = objectPool.GetObject();
@@ -294,34 +294,34 @@ public class AIGroup : NetworkBehaviour
 				switch(i)
 				{
 					case 0:
-					unitSyncScript.NetworkselectedGun = "UMP45";
+					unitSyncScript.selectedGun = "UMP45";
 					break;
 					case 1:
-					unitSyncScript.NetworkselectedGun = "Scar";
+					unitSyncScript.selectedGun = "Scar";
 					break;
 					case 2:
-					unitSyncScript.NetworkselectedGun = "AWM";
+					unitSyncScript.selectedGun = "AWM";
 					break;
 					case 3:
-					unitSyncScript.NetworkselectedGun = "M870";
+					unitSyncScript.selectedGun = "M870";
 					break;
 					case 4:
-					unitSyncScript.NetworkselectedGun = "AK12";
+					unitSyncScript.selectedGun = "AK12";
 					break;
 					case 5:
-					unitSyncScript.NetworkselectedGun = "SPAS12";
+					unitSyncScript.selectedGun = "SPAS12";
 					break;
 					case 6:
-					unitSyncScript.NetworkselectedGun = "M249";
+					unitSyncScript.selectedGun = "M249";
 					break;
 					case 7:
-					unitSyncScript.NetworkselectedGun = "M82A1";
+					unitSyncScript.selectedGun = "M82A1";
 					break;
 					case 8:
-					unitSyncScript.NetworkselectedGun = "RailGun1";
+					unitSyncScript.selectedGun = "RailGun1";
 					break;
 					case 9:
-					unitSyncScript.NetworkselectedGun = "RailGun2";
+					unitSyncScript.selectedGun = "RailGun2";
 					break;
 				}
 

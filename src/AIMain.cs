@@ -173,7 +173,7 @@ public class AIMain : MonoBehaviour {
 			baseCheckList[randomValue].camp = "Human";
 			baseCheckList[randomValue].baseUI_image.color = Color.green;
 			baseCheckList[randomValue].baseUI_text.color = Color.green;
-			NetworkPlayerCtrl.networkCtrl.CallRpcFirstCamp(baseCheckList[randomValue].transform.parent.name, "Human");
+			NetworkPlayerCtrl.networkCtrl.RpcFirstCamp(baseCheckList[randomValue].transform.parent.name, "Human");
 
 			baseCheckList.Clear();
 
@@ -252,7 +252,7 @@ public class AIMain : MonoBehaviour {
 				baseCheckList[randomValue].camp = "Zombie";
 				baseCheckList[randomValue].baseUI_image.color = Color.red;
 				baseCheckList[randomValue].baseUI_text.color = Color.red;
-				NetworkPlayerCtrl.networkCtrl.CallRpcFirstCamp(baseCheckList[randomValue].transform.parent.name, "Zombie");
+				NetworkPlayerCtrl.networkCtrl.RpcFirstCamp(baseCheckList[randomValue].transform.parent.name, "Zombie");
 				
 				baseCheckList.Remove(baseCheckList[randomValue]);
 				GameEnd.endScript.zombieBaseAmount ++;

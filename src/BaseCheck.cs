@@ -172,7 +172,7 @@ public class BaseCheck : MonoBehaviour
                         if (camp == "Zombie") GameEnd.endScript.zombieBaseAmount--;
                         if(GameEnd.endScript.humanBaseAmount == 5)
                         {
-                            NetworkPlayerCtrl.networkCtrl.CallRpcServerSendEndMsg(true);
+                            NetworkPlayerCtrl.networkCtrl.RpcServerSendEndMsg(true);
                         }
                     }
 
@@ -189,7 +189,7 @@ public class BaseCheck : MonoBehaviour
                         if (camp == "Human") GameEnd.endScript.humanBaseAmount--;
                         if(GameEnd.endScript.zombieBaseAmount == 5)
                         {
-                            NetworkPlayerCtrl.networkCtrl.CallRpcServerSendEndMsg(false);
+                            NetworkPlayerCtrl.networkCtrl.RpcServerSendEndMsg(false);
                         }
                     }
 

@@ -40,7 +40,7 @@ public class CountDown : MonoBehaviour {
 			// Only the host sends the end message, and only once, even though ticks continue at
 			// zero.
 			if (isServer && !haveSendEndMsg) {
-				NetworkPlayerCtrl.networkCtrl.CallRpcServerSendEndMsg(false);
+				NetworkPlayerCtrl.networkCtrl.RpcServerSendEndMsg(false);
 				haveSendEndMsg = true;
 			}
 		} else if(isServer){

@@ -46,7 +46,7 @@ public class GameEnd : MonoBehaviour
             }
         }
         DataBase.dataBaseScript.Save();
-        NetworkPlayerCtrl.networkCtrl.CallCmdSendPlayerInfoToServer(DataBase.Commander, DataBase.playerName, deadTimes, DataBase.dataBaseScript.moneyTemp);
+        NetworkPlayerCtrl.networkCtrl.CmdSendPlayerInfoToServer(DataBase.Commander, DataBase.playerName, deadTimes, DataBase.dataBaseScript.moneyTemp);
     }
     /// <summary>
     /// The arrays are indexed in step with the player slots, so each must be at least player.Length

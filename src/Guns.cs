@@ -190,7 +190,7 @@ public class Guns : NetworkBehaviour
 					{
 						// A client cannot reload by itself; the server's copy of the gun runs
 						// Reload, so the ammo count stays under the server's control.
-						NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerReload();
+						NetworkPlayerCtrl.networkCtrl.CmdClientPlayerReload();
 					}
 				}
 			}
@@ -339,7 +339,7 @@ public class Guns : NetworkBehaviour
 								}
 
 								//服务器客户端伤害信息
-								NetworkPlayerCtrl.networkCtrl.CallRpcServerSendDamageMsg(unitNetID, damage * 0.2f);
+								NetworkPlayerCtrl.networkCtrl.RpcServerSendDamageMsg(unitNetID, damage * 0.2f);
 							}
 						
 							//击中墙面生成火花效果和弹孔效果
@@ -397,7 +397,7 @@ public class Guns : NetworkBehaviour
 								}
 
 								//服务器客户端伤害信息，配合伤害2倍
-								NetworkPlayerCtrl.networkCtrl.CallRpcServerSendDamageMsg(unitNetID, damage * 2.0f * 0.2f);
+								NetworkPlayerCtrl.networkCtrl.RpcServerSendDamageMsg(unitNetID, damage * 2.0f * 0.2f);
 							}
 						}
 					}
@@ -464,7 +464,7 @@ public class Guns : NetworkBehaviour
 									enemyState.ZbUnderAttack (aiSelfPosition, knockBack, lagTime, damage * bullets * 0.6f);
 
 									//服务器客户端伤害信息
-									NetworkPlayerCtrl.networkCtrl.CallRpcServerSendDamageMsg(unitNetID, damage * bullets * 0.6f * 0.1f);
+									NetworkPlayerCtrl.networkCtrl.RpcServerSendDamageMsg(unitNetID, damage * bullets * 0.6f * 0.1f);
 								}
 								else
 								{
@@ -475,7 +475,7 @@ public class Guns : NetworkBehaviour
 									enemyState.ZbUnderAttack (aiSelfPosition, knockBack, lagTime, damage);
 
 									//服务器客户端伤害信息
-									NetworkPlayerCtrl.networkCtrl.CallRpcServerSendDamageMsg(unitNetID, damage * 0.1f);
+									NetworkPlayerCtrl.networkCtrl.RpcServerSendDamageMsg(unitNetID, damage * 0.1f);
 								}
 							}
 						}
@@ -540,7 +540,7 @@ public class Guns : NetworkBehaviour
 									headCollider.Damage (aiSelfPosition, knockBack, lagTime, damage * bullets * 0.6f);
 
 									//服务器客户端伤害信息，配合伤害2倍
-									NetworkPlayerCtrl.networkCtrl.CallRpcServerSendDamageMsg(unitNetID, damage * bullets * 0.6f * 2.0f * 0.1f);
+									NetworkPlayerCtrl.networkCtrl.RpcServerSendDamageMsg(unitNetID, damage * bullets * 0.6f * 2.0f * 0.1f);
 								}
 								else
 								{
@@ -551,7 +551,7 @@ public class Guns : NetworkBehaviour
 									headCollider.Damage (aiSelfPosition, knockBack, lagTime, damage);
 
 									//服务器客户端伤害信息，配合伤害2倍
-									NetworkPlayerCtrl.networkCtrl.CallRpcServerSendDamageMsg(unitNetID, damage * 2.0f * 0.1f);
+									NetworkPlayerCtrl.networkCtrl.RpcServerSendDamageMsg(unitNetID, damage * 2.0f * 0.1f);
 								}
 							}
 						}
@@ -586,7 +586,7 @@ public class Guns : NetworkBehaviour
 				// server's tripled shake offset is built for.
 				cameraSimPos2 = Camera.main.transform.TransformPoint (Vector3.forward * 2.0f);
 				
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerFire(cameraSimPos1, cameraSimPos2, PlayerControl.shakeValue);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerFire(cameraSimPos1, cameraSimPos2, PlayerControl.shakeValue);
 				
 				//后坐力运行
 				if(unitNetID == NetworkPlayerCtrl.networkCtrl.netID)

@@ -511,7 +511,7 @@ public class PlayerControl : NetworkBehaviour
 								{
 									if (DataBase.groupData) 
 									{
-										NetworkPlayerCtrl.networkCtrl.CallCmdMoveGroup (DataBase.groupData.gameObject.name,hit.point);
+										NetworkPlayerCtrl.networkCtrl.CmdMoveGroup (DataBase.groupData.gameObject.name,hit.point);
 										RadioSound.radioSound.Move ();
 									}
 								}
@@ -530,7 +530,7 @@ public class PlayerControl : NetworkBehaviour
 										{
 											if (DataBase.groupData) 
 											{
-												NetworkPlayerCtrl.networkCtrl.CallCmdMoveGroup (DataBase.groupData.gameObject.name, (hit.transform.parent).GetComponent<TunnelControl> ().targetPos.position);
+												NetworkPlayerCtrl.networkCtrl.CmdMoveGroup (DataBase.groupData.gameObject.name, (hit.transform.parent).GetComponent<TunnelControl> ().targetPos.position);
 												RadioSound.radioSound.Move ();
 											}
 											else 
@@ -544,7 +544,7 @@ public class PlayerControl : NetworkBehaviour
 										{
 											if (DataBase.groupData) 
 											{
-												NetworkPlayerCtrl.networkCtrl.CallCmdMoveGroup (DataBase.groupData.gameObject.name, hit.point);
+												NetworkPlayerCtrl.networkCtrl.CmdMoveGroup (DataBase.groupData.gameObject.name, hit.point);
 												RadioSound.radioSound.Move ();
 											}
 											else 
@@ -561,7 +561,7 @@ public class PlayerControl : NetworkBehaviour
 														baseCheck.camp = "Human";
 														baseCheck.baseUI_image.color = Color.green;
 														baseCheck.baseUI_text.color = Color.green;
-														NetworkPlayerCtrl.networkCtrl.CallCmdSendFirstBaseMessage (baseCheck.transform.parent.name, "Human");
+														NetworkPlayerCtrl.networkCtrl.CmdSendFirstBaseMessage (baseCheck.transform.parent.name, "Human");
 														firstBase = false;
 													}
 													else 
@@ -602,7 +602,7 @@ public class PlayerControl : NetworkBehaviour
 										{
 											if (DataBase.groupData) 
 											{
-												NetworkPlayerCtrl.networkCtrl.CallCmdMoveGroup (DataBase.groupData.gameObject.name, hit.point);
+												NetworkPlayerCtrl.networkCtrl.CmdMoveGroup (DataBase.groupData.gameObject.name, hit.point);
 												RadioSound.radioSound.Move ();
 											}
 											else 
@@ -762,20 +762,20 @@ public class PlayerControl : NetworkBehaviour
 			unitObj = Instantiate (unitSync) as GameObject;
 			NetworkServer.Spawn (unitObj);
 			UnitSync unitSyncTemp = unitObj.GetComponent<UnitSync> ();
-			unitSyncTemp.NetworkselectedGun = selectedGun;
+			unitSyncTemp.selectedGun = selectedGun;
 			unitSyncTemp.startPos = spawnPos;
-			unitSyncTemp.CallRpcSetStartPos (spawnPos);
+			unitSyncTemp.RpcSetStartPos (spawnPos);
 			unitSyncTemp.isPlayerObj = true;
-			unitSyncTemp.CallRpcTurntoPlayerObj ();
+			unitSyncTemp.RpcTurntoPlayerObj ();
 			unitSyncTemp.unitNetID = NetworkPlayerCtrl.networkCtrl.netID;
-			unitSyncTemp.CallRpcSetNetID (NetworkPlayerCtrl.networkCtrl.netID);
+			unitSyncTemp.RpcSetNetID (NetworkPlayerCtrl.networkCtrl.netID);
 			unitSyncTemp.playerName = DataBase.playerName;
-			unitSyncTemp.CallRpcSetPlayerName (DataBase.playerName);
+			unitSyncTemp.RpcSetPlayerName (DataBase.playerName);
 			StartCoroutine (CreatUnitDelay (0.01f));
 		}
 		else
 		{
-			NetworkPlayerCtrl.networkCtrl.CallCmdStartTpsPlayer (selectedGun, spawnPos, DataBase.playerName);
+			NetworkPlayerCtrl.networkCtrl.CmdStartTpsPlayer (selectedGun, spawnPos, DataBase.playerName);
 			StartCoroutine (CreatUnitDelay (1.0f));
 		}
 	}
@@ -1153,7 +1153,7 @@ public class PlayerControl : NetworkBehaviour
 			{
 				GrenadeSync grenadeSyncTemp = Instantiate (grenadeSync).GetComponent<GrenadeSync> ();
 				NetworkServer.Spawn (grenadeSyncTemp.gameObject);
-				grenadeSyncTemp.CallRpcReciveServerType (GrenadeSync.GrenadeType.Grenade);
+				grenadeSyncTemp.RpcReciveServerType (GrenadeSync.GrenadeType.Grenade);
 				grenadeSyncTemp.startPos = player.GetComponent <PlayerState> ().grenadePoint.position;
 				grenadeSyncTemp.startRot = cameraTransform.TransformDirection (Vector3.forward) * 60.0f;
 				grenadeSyncTemp.cameraPos = cameraTransform.position;
@@ -1161,7 +1161,7 @@ public class PlayerControl : NetworkBehaviour
 			}
 			else 
 			{
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientThrowGrenade (player.GetComponent <PlayerState> ().grenadePoint.position, cameraTransform.TransformDirection (Vector3.forward) * 60.0f, cameraTransform.position, cameraTransform.rotation, false);
+				NetworkPlayerCtrl.networkCtrl.CmdClientThrowGrenade (player.GetComponent <PlayerState> ().grenadePoint.position, cameraTransform.TransformDirection (Vector3.forward) * 60.0f, cameraTransform.position, cameraTransform.rotation, false);
 			}
 			animator.Play("Hu_Throw", -1, 0.0f);
 			dataBase.GetComponent<DataBase> ().grenade--;
@@ -1178,7 +1178,7 @@ public class PlayerControl : NetworkBehaviour
 			{
 				GrenadeSync grenadeSyncTemp = Instantiate (grenadeSync).GetComponent<GrenadeSync> ();
 				NetworkServer.Spawn (grenadeSyncTemp.gameObject);
-				grenadeSyncTemp.CallRpcReciveServerType (GrenadeSync.GrenadeType.InGrenade);
+				grenadeSyncTemp.RpcReciveServerType (GrenadeSync.GrenadeType.InGrenade);
 				grenadeSyncTemp.startPos = player.GetComponent <PlayerState> ().grenadePoint.position;
 				grenadeSyncTemp.startRot = cameraTransform.TransformDirection (Vector3.forward) * 60.0f;
 				grenadeSyncTemp.cameraPos = cameraTransform.position;
@@ -1186,7 +1186,7 @@ public class PlayerControl : NetworkBehaviour
 			}
 			else 
 			{
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientThrowGrenade (player.GetComponent <PlayerState> ().grenadePoint.position, cameraTransform.TransformDirection (Vector3.forward) * 60.0f, cameraTransform.position, cameraTransform.rotation, true);
+				NetworkPlayerCtrl.networkCtrl.CmdClientThrowGrenade (player.GetComponent <PlayerState> ().grenadePoint.position, cameraTransform.TransformDirection (Vector3.forward) * 60.0f, cameraTransform.position, cameraTransform.rotation, true);
 			}
 			animator.Play("Hu_Throw", -1, 0.0f);
 			dataBase.GetComponent<DataBase> ().inGrenade--;
@@ -1212,7 +1212,7 @@ public class PlayerControl : NetworkBehaviour
 				{
 					DataBase.groupData.group [i].GetComponent<PlayerState> ().groupAIEnabled = true;
 				}
-				DataBase.groupData.NetworkgroupAI = true;
+				DataBase.groupData.groupAI = true;
 				if (DataBase.dataBaseScript.language == 0) {
 					groupAIText.GetComponent<Text> ().text = "AI:    <color=#00ff00ff>On</color>";
 				} else if (DataBase.dataBaseScript.language == 1) {
@@ -1221,7 +1221,7 @@ public class PlayerControl : NetworkBehaviour
 			}
 			else 
 			{
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientChangeGroupAI (DataBase.groupData.gameObject.name, true);
+				NetworkPlayerCtrl.networkCtrl.CmdClientChangeGroupAI (DataBase.groupData.gameObject.name, true);
 				if (DataBase.dataBaseScript.language == 0) {
 					groupAIText.GetComponent<Text> ().text = "AI:    <color=#00ff00ff>On</color>";
 				} else if (DataBase.dataBaseScript.language == 1) {
@@ -1241,7 +1241,7 @@ public class PlayerControl : NetworkBehaviour
 				{
 					DataBase.groupData.group [i].GetComponent<PlayerState> ().groupAIEnabled = false;
 				}
-				DataBase.groupData.NetworkgroupAI = false;
+				DataBase.groupData.groupAI = false;
 				if (DataBase.dataBaseScript.language == 0) {
 					groupAIText.GetComponent<Text> ().text = "AI:    <color=#ff0000ff>Off</color>";
 				} else if (DataBase.dataBaseScript.language == 1) {
@@ -1250,7 +1250,7 @@ public class PlayerControl : NetworkBehaviour
 			}
 			else 
 			{
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientChangeGroupAI (DataBase.groupData.gameObject.name, false);
+				NetworkPlayerCtrl.networkCtrl.CmdClientChangeGroupAI (DataBase.groupData.gameObject.name, false);
 				if (DataBase.dataBaseScript.language == 0) {
 					groupAIText.GetComponent<Text> ().text = "AI:    <color=#ff0000ff>Off</color>";
 				} else if (DataBase.dataBaseScript.language == 1) {
@@ -1267,37 +1267,37 @@ public class PlayerControl : NetworkBehaviour
 			if (Vector3.Distance (playerTransform.position, unitPos) > 0.1f) 
 			{
 				unitPos = playerTransform.position;
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncPos (unitPos);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncPos (unitPos);
 			}
 			if (Quaternion.Angle (playerTransform.rotation, unitRot) > 5.0f)
 			{
 				unitRot = playerTransform.rotation;
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncRot (unitRot);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncRot (unitRot);
 			}
 			if (Mathf.Abs(animator.GetFloat ("lookDirection") - animLookDir) > 0.1f)
 			{
 				animLookDir = animator.GetFloat ("lookDirection");
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncLD (animLookDir);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncLD (animLookDir);
 			}
 			if (animator.GetBool ("walk") != animWalk) 
 			{
 				animWalk = animator.GetBool ("walk");
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncW (animWalk);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncW (animWalk);
 			}
 			if (animator.GetBool ("walkLeft") != animWalkLeft) 
 			{
 				animWalkLeft = animator.GetBool ("walkLeft");
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncWL (animWalkLeft);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncWL (animWalkLeft);
 			}
 			if (animator.GetBool ("walkRight") != animWalkRight) 
 			{
 				animWalkRight = animator.GetBool ("walkRight");
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncWR (animWalkRight);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncWR (animWalkRight);
 			}
 			if (animator.GetBool ("walkBack") != animWalkBack) 
 			{
 				animWalkBack = animator.GetBool ("walkBack");
-				NetworkPlayerCtrl.networkCtrl.CallCmdClientPlayerSyncWB (animWalkBack);
+				NetworkPlayerCtrl.networkCtrl.CmdClientPlayerSyncWB (animWalkBack);
 			}
 		}
 	}
@@ -1307,11 +1307,11 @@ public class PlayerControl : NetworkBehaviour
 		unitObj = Instantiate (unitSync) as GameObject;
 		NetworkServer.Spawn (unitObj);
 		firstUnitSync = unitObj.GetComponent<UnitSync> ();
-		firstUnitSync.NetworkselectedGun = "UMP45";
+		firstUnitSync.selectedGun = "UMP45";
 		firstUnitSync.startPos = originalSpawnPos.position;
-		firstUnitSync.CallRpcSetStartPos (originalSpawnPos.position);
+		firstUnitSync.RpcSetStartPos (originalSpawnPos.position);
 		firstUnitSync.unitNetID = NetworkPlayerCtrl.networkCtrl.netID;
-		firstUnitSync.CallRpcSetNetID (NetworkPlayerCtrl.networkCtrl.netID);
+		firstUnitSync.RpcSetNetID (NetworkPlayerCtrl.networkCtrl.netID);
 		StartCoroutine (DestoryUnit ());
 	}
 

@@ -724,7 +724,7 @@ public class PlayerState : MonoBehaviour
 
     public void ServerSendHitMessage(string hitTag, Vector3 hitPos, Vector3 hitNor)
     {
-        unitSyncScript.CallRpcServerSendHitMsg(hitTag, hitPos, hitNor);
+        unitSyncScript.RpcServerSendHitMsg(hitTag, hitPos, hitNor);
     }
 
     public void ClientReciveHitMessage(string hitTag, Vector3 hitPos, Vector3 hitNor)

@@ -243,7 +243,7 @@ public class StartMenu : MonoBehaviour
         {
             if (lobbyPlayer.isServer)
             {
-                lobbyPlayer.CallRpcSyncLevel((int)mutantLvl.value);
+                lobbyPlayer.RpcSyncLevel((int)mutantLvl.value);
             }
         }
     }

@@ -67,7 +67,7 @@ public class TunnelControl : MonoBehaviour
                     InvokeRepeating("BuildProgress", 0.001f, 0.1f / 1 * buildAmount);
                 }
             }                      
-            NetworkPlayerCtrl.networkCtrl.CallCmdBaseBuildEffect(this.gameObject.name, true);
+            NetworkPlayerCtrl.networkCtrl.CmdBaseBuildEffect(this.gameObject.name, true);
         }
         else
         {
@@ -79,7 +79,7 @@ public class TunnelControl : MonoBehaviour
             }
             // No zero check here. A zero total gives a 0 s repeat rate.
             InvokeRepeating("BuildProgress", 0.001f, 0.1f * buildAmount);
-            NetworkPlayerCtrl.networkCtrl.CallCmdBaseBuildEffect(this.gameObject.name, true);
+            NetworkPlayerCtrl.networkCtrl.CmdBaseBuildEffect(this.gameObject.name, true);
         }
     }
 
@@ -93,7 +93,7 @@ public class TunnelControl : MonoBehaviour
         }
         isAIControl = false;
         isAISoldier = true;
-        NetworkPlayerCtrl.networkCtrl.CallCmdBaseBuildEffect(this.gameObject.name, false);
+        NetworkPlayerCtrl.networkCtrl.CmdBaseBuildEffect(this.gameObject.name, false);
         CancelInvoke("BuildProgress");
     }
 
@@ -114,16 +114,16 @@ public class TunnelControl : MonoBehaviour
                     {
                         // The request is sent before the arrays are cleared, because buildings is
                         // passed by reference.
-                        NetworkPlayerCtrl.networkCtrl.CallCmdAICreatGroup(targetPos.position, buildAmount, buildings);
+                        NetworkPlayerCtrl.networkCtrl.CmdAICreatGroup(targetPos.position, buildAmount, buildings);
                     }
                     else
                     {
-                        NetworkPlayerCtrl.networkCtrl.CallCmdAICreatZbGroup(targetPos.position, buildAmount);
+                        NetworkPlayerCtrl.networkCtrl.CmdAICreatZbGroup(targetPos.position, buildAmount);
                     }
                 }
                 else
                 {
-                    NetworkPlayerCtrl.networkCtrl.CallCmdCreatGroup(targetPos.position, buildAmount, buildings);
+                    NetworkPlayerCtrl.networkCtrl.CmdCreatGroup(targetPos.position, buildAmount, buildings);
                 }
                 percent = 0;
                 isBuilding = false;
@@ -133,7 +133,7 @@ public class TunnelControl : MonoBehaviour
                 }
                 isAIControl = false;
                 isAISoldier = true;
-                NetworkPlayerCtrl.networkCtrl.CallCmdBaseBuildEffect(this.gameObject.name, false);
+                NetworkPlayerCtrl.networkCtrl.CmdBaseBuildEffect(this.gameObject.name, false);
                 CancelInvoke("BuildProgress");
             }
         }

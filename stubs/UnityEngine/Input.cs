@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine: input the host sets for the next frame (touches, keys) and the screen size.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    /// <summary>The keys the scripts ask for (Escape is Android's back key) and what the host presses.</summary>
+    public enum KeyCode { None = 0, Escape = 27 }
+
+    public struct Touch
+    {
+        public int fingerId { get; internal set; }
+        public Vector2 position { get; internal set; }
+        public Vector2 deltaPosition { get; internal set; }
+        public TouchPhase phase { get; internal set; }
+        internal GameObject overUI;
+    }
+
+    /// <summary>
+    /// The touch screen and keys. The host sets touches and key presses before a frame; the scripts
+    /// read them during it; at the end of the frame Engine.Frame calls EndFrame: ended touches go,
+    /// the others stay down as Stationary with no delta, and key presses are forgotten.
+    /// </summary>
+    public static partial class Input
+    {
+        static readonly List<Touch> touches = new List<Touch>();
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+
+        public static int touchCount { get { return touches.Count; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+
+        /// <summary>
+        /// Host: the finger's state for the next frame. A new finger is added (delta zero), a known one
+        /// moves to the position (its delta adds up until the frame ends). overUI is the UI object under
+        /// the finger, or null; on Began the event system selects the selectable there, or nothing.
+        /// </summary>
+        public static void SetTouch(int fingerId, TouchPhase phase, Vector2 position, GameObject overUI = null)
+        {
+            int i = touches.FindIndex(t => t.fingerId == fingerId);
+            var touch = new Touch { fingerId = fingerId, position = position, phase = phase, overUI = overUI };
+            if (i >= 0 && phase != TouchPhase.Began) touch.deltaPosition = touches[i].deltaPosition + (position - touches[i].position);
+            if (i >= 0) touches[i] = touch; else touches.Add(touch);
+            if (phase == TouchPhase.Began && EventSystem.current != null) EventSystem.current.PointerDown(overUI);
+        }
+
+        /// <summary>Host: the key goes down in the next frame (GetKeyDown answers true during it).</summary>
+        public static void PressKey(KeyCode key) { keysDown.Add(key); }
+
+        internal static GameObject ObjectUnder(int fingerId)
+        {
+            int i = touches.FindIndex(t => t.fingerId == fingerId);
+            return i >= 0 ? touches[i].overUI : null;
+        }
+
+        internal static void EndFrame()
+        {
+            touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            for (int i = 0; i < touches.Count; i++)
+            {
+                var t = touches[i];
+                t.phase = TouchPhase.Stationary;
+                t.deltaPosition = new Vector2(0f, 0f);
+                touches[i] = t;
+            }
+            keysDown.Clear();
+        }
+
+        internal static void ResetAll()
+        {
+            touches.Clear();
+            keysDown.Clear();
+        }
+    }
+
+    /// <summary>The screen in pixels; the host may set another size (default 1280 x 720).</summary>
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+    }
+}

@@ -22,7 +22,7 @@ namespace UnityEngine
         static readonly HashSet<Component> awoken = new HashSet<Component>();
         static readonly HashSet<Component> enabledCalled = new HashSet<Component>();
         static readonly HashSet<Component> started = new HashSet<Component>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static List<Component> deferred;
         static string pendingScene;
 
@@ -71,6 +71,7 @@ namespace UnityEngine
             awoken.Clear(); enabledCalled.Clear(); started.Clear();
             pendingScene = null; ActiveScene = "";
             Time.Reset();
+            Application.isQuitting = false;
             Input.ResetAll();
             Networking.NetworkServer.ResetNetworking();
             EngineReset?.Invoke();
@@ -147,7 +148,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            var key = (type, name + "/" + argCount);
+            var key = (type, name, argCount);
             if (methods.TryGetValue(key, out var found)) return found;
             for (Type t = type; t != null && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
@@ -169,17 +170,24 @@ namespace UnityEngine
         {
             LoadPendingScene();
             Time.Advance(FrameStep);
-            foreach (var c in comps.ToList())
-                if (c is MonoBehaviour && Running(c) && started.Add(c))
-                {
-                    var r = CallMessage(c, "Start") as IEnumerator;
-                    if (r != null) StartCoroutine((MonoBehaviour)c, r, "Start");
-                }
-            foreach (var c in comps.ToList()) if (!c.destroyed && c.go.Live) c.EngineFrame(FrameStep);
+            var all = comps.ToArray();
+            // Objects switched on by another Start (a pool handing out a unit) start in this pass too.
+            for (bool again = true; again;)
+            {
+                again = false;
+                foreach (var c in all)
+                    if (c is MonoBehaviour && Running(c) && started.Add(c))
+                    {
+                        again = true;
+                        var r = CallMessage(c, "Start") as IEnumerator;
+                        if (r != null) StartCoroutine((MonoBehaviour)c, r, "Start");
+                    }
+            }
+            foreach (var c in all) if (!c.destroyed && c.go.Live) c.EngineFrame(FrameStep);
             Physics.FrameStep();
-            foreach (var c in comps.ToList()) if (c is MonoBehaviour && Running(c) && started.Contains(c)) CallMessage(c, "Update");
-            foreach (var c in comps.ToList()) if (c is MonoBehaviour m && !m.destroyed) { RunInvokes(m); RunCoroutines(m); }
-            foreach (var c in comps.ToList()) if (c is MonoBehaviour && Running(c) && started.Contains(c)) CallMessage(c, "LateUpdate");
+            foreach (var c in all) if (c is MonoBehaviour && Running(c) && started.Contains(c)) CallMessage(c, "Update");
+            foreach (var c in all) if (c is MonoBehaviour m && !m.destroyed) { if (m.invocations.Count > 0) RunInvokes(m); if (m.coroutines.Count > 0) RunCoroutines(m); }
+            foreach (var c in all) if (c is MonoBehaviour && Running(c) && started.Contains(c)) CallMessage(c, "LateUpdate");
             Renderer.VisibilityStep();
             Input.EndFrame();
             FlushDestroys();
@@ -429,7 +437,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool isQuitting { get; private set; }
+        public static bool isQuitting { get; internal set; }
         public static void Quit() { isQuitting = true; }
     }
 }

@@ -148,6 +148,20 @@ namespace UnityEngine.Networking
         private static Broadcast s_Broadcast;
         private static int s_TargetIndex;
 
+        /// <summary>A fresh world (Engine.Reset) starts with no transport: every host closes, the broadcast stops.</summary>
+        static NetworkTransport()
+        {
+            Engine.EngineReset += () =>
+            {
+                lock (s_Lock)
+                {
+                    foreach (int id in new List<int>(s_Hosts.Keys)) RemoveHost(id);
+                    StopBroadcastLocked();
+                    s_Started = false;
+                }
+            };
+        }
+
         public static bool IsStarted
         {
             get { lock (s_Lock) { return s_Started; } }

@@ -232,6 +232,7 @@ namespace UnityEngine.Networking
         {
             if (client != null) { Debug.LogWarning("NetworkManager: client already started"); return client; }
             startScene = Engine.ActiveScene;
+            Debug.Log("NetworkManager StartClient address:" + networkAddress);
             client = new NetworkClient { serverIp = networkAddress };
             return client;
         }

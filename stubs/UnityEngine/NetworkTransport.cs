@@ -298,7 +298,9 @@ namespace UnityEngine.Networking
 
                 Broadcast broadcast = new Broadcast { host = host, port = broadcastPort, datagram = datagram };
                 s_Broadcast = broadcast;
-                broadcast.timer = new Timer(OnBroadcastTick, broadcast, 0, timeout);
+                // The first datagram goes out now, in the caller's thread; the timer sends the rest.
+                broadcast.timer = new Timer(OnBroadcastTick, broadcast, timeout, timeout);
+                OnBroadcastTick(broadcast);
                 error = kOk;
                 return true;
             }

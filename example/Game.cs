@@ -54,7 +54,8 @@ public static class Game
                 break;
             case "touch":
                 var t = rest.Split(' ');
-                Input.SetTouch(int.Parse(arg), (TouchPhase)Enum.Parse(typeof(TouchPhase), t[0], true), new Vector2(Number(t[1]), Number(t[2])));
+                Input.SetTouch(int.Parse(arg), (TouchPhase)Enum.Parse(typeof(TouchPhase), t[0], true), new Vector2(Number(t[1]), Number(t[2])),
+                    t.Length > 3 ? Find(string.Join(" ", t, 3, t.Length - 3)) : null);
                 Engine.Frame();
                 break;
             case "key":
@@ -81,7 +82,9 @@ public static class Game
     {
         string s = go.name + (go.activeInHierarchy ? " shown" : " hidden");
         var text = go.GetComponent<Text>() ?? go.transform.Find("Text")?.GetComponent<Text>();
-        if (text != null) s += " text=\"" + text.text + "\"";
+        if (text != null) s += (text.enabled ? " text=\"" : " text(off)=\"") + text.text + "\"";
+        var graphic = (Graphic)go.GetComponent<Image>() ?? text;
+        if (graphic != null && !graphic.color.Equals(Color.white)) s += string.Format(CultureInfo.InvariantCulture, " color={0:0.##},{1:0.##},{2:0.##}", graphic.color.r, graphic.color.g, graphic.color.b);
         var toggle = go.GetComponent<Toggle>();
         if (toggle != null) s += " on=" + toggle.isOn;
         var slider = go.GetComponent<Slider>();

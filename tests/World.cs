@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,8 +16,16 @@ public abstract class World : IDisposable
     protected readonly string dataPath;
     protected readonly StringWriter output = new StringWriter();
 
+    /// <summary>The game's static fields as a fresh program start has them.</summary>
+    static readonly (FieldInfo field, object value)[] statics = typeof(DataBase).Assembly.GetTypes()
+        .Where(t => !t.IsGenericTypeDefinition)
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .Select(f => (f, f.GetValue(null))).ToArray();
+
     protected World()
     {
+        foreach (var (field, value) in statics) field.SetValue(null, value);
         dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"), "data");
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
         Game.Boot();

@@ -137,6 +137,8 @@ namespace UnityEngine
             else if (enabledCalled.Remove(b)) CallMessage(b, "OnDisable");
         }
 
+        static bool Declares(Component c, string message) { return FindMethod(c.GetType(), message, 0) != null; }
+
         static bool Running(Component c) { return !c.destroyed && c.go.Live && (!(c is Behaviour b) || b.enabled); }
 
         /// <summary>Calls a message method by name on the component, whatever its visibility.</summary>
@@ -171,12 +173,14 @@ namespace UnityEngine
             LoadPendingScene();
             Time.Advance(FrameStep);
             var all = comps.ToArray();
-            // Objects switched on by another Start (a pool handing out a unit) start in this pass too.
+            // Objects switched on or created by another Start (a pool handing out a unit, the unit's
+            // network sync made beside it) start in this pass too.
             for (bool again = true; again;)
             {
                 again = false;
+                all = comps.ToArray();
                 foreach (var c in all)
-                    if (c is MonoBehaviour && Running(c) && started.Add(c))
+                    if (c is MonoBehaviour && !started.Contains(c) && Running(c) && started.Add(c))
                     {
                         again = true;
                         var r = CallMessage(c, "Start") as IEnumerator;
@@ -185,9 +189,9 @@ namespace UnityEngine
             }
             foreach (var c in all) if (!c.destroyed && c.go.Live) c.EngineFrame(FrameStep);
             Physics.FrameStep();
-            foreach (var c in all) if (c is MonoBehaviour && Running(c) && started.Contains(c)) CallMessage(c, "Update");
+            foreach (var c in all) if (c is MonoBehaviour && Declares(c, "Update") && started.Contains(c) && Running(c)) CallMessage(c, "Update");
             foreach (var c in all) if (c is MonoBehaviour m && !m.destroyed) { if (m.invocations.Count > 0) RunInvokes(m); if (m.coroutines.Count > 0) RunCoroutines(m); }
-            foreach (var c in all) if (c is MonoBehaviour && Running(c) && started.Contains(c)) CallMessage(c, "LateUpdate");
+            foreach (var c in all) if (c is MonoBehaviour && Declares(c, "LateUpdate") && started.Contains(c) && Running(c)) CallMessage(c, "LateUpdate");
             Renderer.VisibilityStep();
             Input.EndFrame();
             FlushDestroys();

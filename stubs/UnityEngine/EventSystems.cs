@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: the UI event system (selected object, touches over UI, drag, and the host's clicks and typing).
+// Stand-in for the Unity engine: the UI event system (selected object, touches over UI, pointer down / up, drag, event triggers, and the host's clicks and typing).
+using System.Collections.Generic;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -6,9 +7,14 @@ namespace UnityEngine.EventSystems
     /// <summary>The base of every UI component.</summary>
     public abstract class UIBehaviour : MonoBehaviour { }
 
-    public class PointerEventData
+    public class BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) { }
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
     }
@@ -16,6 +22,41 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler
     {
         void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IPointerDownHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public enum EventTriggerType { PointerDown = 2, PointerUp = 3 }
+
+    /// <summary>The editor's event trigger: each entry calls its listeners when its pointer event reaches the object.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        [System.Serializable] public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
+
+        [System.Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerDown;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var entry in triggers) if (entry.eventID == id) entry.callback.Invoke(eventData);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
+        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
     }
 
     /// <summary>
@@ -43,11 +84,51 @@ namespace UnityEngine.EventSystems
             return over && over.activeInHierarchy;
         }
 
-        /// <summary>A finger comes down: as in the engine, the selectable under it (or none) becomes selected.</summary>
-        internal void PointerDown(GameObject over)
+        /// <summary>
+        /// A finger comes down: as in the engine, the selectable under it (or none) becomes selected,
+        /// and the first object from it up to the root with pointer-down handlers is pressed.
+        /// </summary>
+        internal void PointerDown(int fingerId, GameObject over, Vector2 position)
         {
             Selectable s = over && over.activeInHierarchy ? over.GetComponentInParent<Selectable>() : null;
             selected = s && s.isActiveAndEnabled ? s.gameObject : null;
+            pressed.Remove(fingerId);
+            if (!over || !over.activeInHierarchy) return;
+            pressed[fingerId] = over;
+            Send<IPointerDownHandler>(over, h => h.OnPointerDown(new PointerEventData(this) { position = position }));
+        }
+
+        /// <summary>The finger moves: the object it pressed is dragged.</summary>
+        internal void PointerMove(int fingerId, Vector2 delta)
+        {
+            if (pressed.TryGetValue(fingerId, out GameObject down)) Drag(down, delta);
+        }
+
+        /// <summary>
+        /// The finger lifts: the object it pressed gets pointer-up, and a button it pressed is clicked
+        /// when the finger lifts over that same button.
+        /// </summary>
+        internal void PointerUp(int fingerId, GameObject over, Vector2 position)
+        {
+            if (!pressed.TryGetValue(fingerId, out GameObject down)) return;
+            pressed.Remove(fingerId);
+            if (!down || !down.activeInHierarchy) return;
+            Send<IPointerUpHandler>(down, h => h.OnPointerUp(new PointerEventData(this) { position = position }));
+            Button button = down.GetComponentInParent<Button>();
+            if (button && over && over.GetComponentInParent<Button>() == button) button.Press();
+        }
+
+        readonly Dictionary<int, GameObject> pressed = new Dictionary<int, GameObject>();
+
+        static void Send<T>(GameObject target, System.Action<T> call) where T : class
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                bool any = false;
+                foreach (var h in t.gameObject.GetComponents<T>())
+                    if (!(h is Behaviour b) || b.isActiveAndEnabled) { call(h); any = true; }
+                if (any) return;
+            }
         }
 
         /// <summary>

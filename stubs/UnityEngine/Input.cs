@@ -35,15 +35,20 @@ namespace UnityEngine
         /// <summary>
         /// Host: the finger's state for the next frame. A new finger is added (delta zero), a known one
         /// moves to the position (its delta adds up until the frame ends). overUI is the UI object under
-        /// the finger, or null; on Began the event system selects the selectable there, or nothing.
+        /// the finger, or null; on Began the event system selects the selectable there, or nothing, and
+        /// presses it; Moved drags what was pressed; Ended releases it (a click when over the same button).
         /// </summary>
         public static void SetTouch(int fingerId, TouchPhase phase, Vector2 position, GameObject overUI = null)
         {
             int i = touches.FindIndex(t => t.fingerId == fingerId);
+            Vector2 before = i >= 0 ? touches[i].position : position;
             var touch = new Touch { fingerId = fingerId, position = position, phase = phase, overUI = overUI };
             if (i >= 0 && phase != TouchPhase.Began) touch.deltaPosition = touches[i].deltaPosition + (position - touches[i].position);
             if (i >= 0) touches[i] = touch; else touches.Add(touch);
-            if (phase == TouchPhase.Began && EventSystem.current != null) EventSystem.current.PointerDown(overUI);
+            if (EventSystem.current == null) return;
+            if (phase == TouchPhase.Began) EventSystem.current.PointerDown(fingerId, overUI, position);
+            else if (phase == TouchPhase.Moved) EventSystem.current.PointerMove(fingerId, position - before);
+            else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) EventSystem.current.PointerUp(fingerId, overUI, position);
         }
 
         /// <summary>Host: the key goes down in the next frame (GetKeyDown answers true during it).</summary>

@@ -42,16 +42,6 @@ public static partial class LabScene
     };
     static readonly Vector3[] enemySpawnSpots = { new Vector3(0, 0, 115), new Vector3(-65, 0, 55), new Vector3(65, 0, 55) };
 
-    /// <summary>Placeholder gun stats (the store's values): damage, fire rate, recoil, lag, knockback, ammo, pellets, reload seconds.</summary>
-    static readonly (string name, float damage, float fireRate, int recoil, float lagTime, float knockBack, int ammo, int bullets, float reload)[] guns =
-    {
-        ("UMP45", 30, 0.08f, 1, 0.2f, 0, 30, 1, 2), ("Scar", 45, 0.1f, 2, 0.2f, 0, 30, 1, 2.5f),
-        ("AWM", 300, 1.2f, 8, 1, 0.5f, 5, 1, 3), ("M870", 40, 0.8f, 6, 0.5f, 0.5f, 8, 8, 3),
-        ("AK12", 50, 0.1f, 3, 0.2f, 0, 30, 1, 2.5f), ("SPAS12", 35, 0.3f, 5, 0.4f, 0.3f, 8, 8, 3),
-        ("M249", 35, 0.07f, 2, 0.2f, 0, 100, 1, 5), ("M82A1", 400, 0.8f, 9, 1, 1, 10, 1, 3.5f),
-        ("RailGun1", 150, 0.2f, 2, 0.5f, 0.3f, 20, 1, 3), ("RailGun2", 1000, 1.5f, 10, 1.5f, 1, 4, 1, 4),
-    };
-
     public static void Build()
     {
         Add<EventSystem>(Obj("EventSystem"));
@@ -283,7 +273,7 @@ public static partial class LabScene
         Pool(root, "ZombieNor2", MutantPrefab("Mutant", EnemyState.EnemyType.Normal, null, 1), 8);
         Pool(root, "ZombieGreen", MutantPrefab("Hunter", EnemyState.EnemyType.Mucus, mucus, 1), 4);
         Pool(root, "ZombieNew", MutantPrefab("Crusher", EnemyState.EnemyType.Titan, null, 1.6f), 3);
-        foreach (var g in guns) Pool(root, g.name, GunPrefab(g.name), 2);
+        foreach (var g in GunValues) Pool(root, g.match, GunPrefab(g.match), 2);
 
         var groupUI = UIPrefab("GroupUI");
         groupUI.tag = "GroupUI";
@@ -346,7 +336,6 @@ public static partial class LabScene
     /// <summary>A pooled gun: the IK point the hand snaps to, the muzzle flash, and for rail guns the beam's start.</summary>
     static GameObject GunPrefab(string name)
     {
-        var g = System.Array.Find(guns, x => x.name == name);
         var prefab = Engine.CreatePrefab(name);
         Obj("IK", prefab.transform, new Vector3(0, -0.1f, -0.2f));
         var flash = Obj("Fire", prefab.transform, new Vector3(0, 0, 0.6f));
@@ -356,8 +345,7 @@ public static partial class LabScene
         {
             s.gunsFire = flash; s.gunsAudio = audio;
             if (name.StartsWith("RailGun")) s.railGunEffect = Obj("Muzzle", prefab.transform, new Vector3(0, 0, 0.6f)).transform;
-            s.damage = g.damage; s.fireRate = g.fireRate; s.recoil = g.recoil; s.lagTime = g.lagTime;
-            s.knockBack = g.knockBack; s.ammo = g.ammo; s.bullets = g.bullets; s.reloadTime = g.reload;
+            GunStats(s, name);
         });
         return prefab;
     }

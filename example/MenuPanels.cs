@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneKit;
@@ -12,11 +13,7 @@ public static partial class MenuScene
 {
     /// <summary>The weapons as MilitaryMenu and StoreMenu switch on them, with placeholder prices (GunInfo.cost).</summary>
     static readonly (string name, float cost)[] Weapons =
-    {
-        ("UMP45", 500), ("Scar", 1500), ("AWM", 3000), ("M870", 1200), ("AK12", 2000), ("SPAS12", 2500),
-        ("M249", 4000), ("M82A1", 5000), ("RailGunAssault", 18000), ("RailGunSniper", 25000),
-        ("Grenade", 300), ("InGrenade", 200),
-    };
+        GunValues.Select(g => (g.store, g.cost)).Concat(new[] { ("Grenade", 300f), ("InGrenade", 200f) }).ToArray();
 
     // The texts Lanuages switches to Chinese when DataBase.language is 1.
     static List<Text> texts;
@@ -119,16 +116,16 @@ public static partial class MenuScene
         var p = panel.transform;
         var store = Add<StoreMenu>(mainMenu.gameObject);
         store.militaryMenu = military;
-        store.ump45 = GunStats("UMP45", 30, 0.08f, 1, 0.2f, 0, 30);
-        store.scar = GunStats("Scar", 45, 0.1f, 2, 0.2f, 0, 30);
-        store.awm = GunStats("AWM", 300, 1.2f, 8, 1, 0.5f, 5);
-        store.m870 = GunStats("M870", 40, 0.8f, 6, 0.5f, 0.5f, 8, 8);
-        store.ak12 = GunStats("AK12", 50, 0.1f, 3, 0.2f, 0, 30);
-        store.spas12 = GunStats("SPAS12", 35, 0.3f, 5, 0.4f, 0.3f, 8, 8);
-        store.m249 = GunStats("M249", 35, 0.07f, 2, 0.2f, 0, 100);
-        store.m82a1 = GunStats("M82A1", 400, 0.8f, 9, 1, 1, 10);
-        store.railGun1 = GunStats("RailGunAssault", 150, 0.2f, 2, 0.5f, 0.3f, 20);
-        store.railGun2 = GunStats("RailGunSniper", 1000, 1.5f, 10, 1.5f, 1, 4);
+        store.ump45 = GunPrefab("UMP45");
+        store.scar = GunPrefab("Scar");
+        store.awm = GunPrefab("AWM");
+        store.m870 = GunPrefab("M870");
+        store.ak12 = GunPrefab("AK12");
+        store.spas12 = GunPrefab("SPAS12");
+        store.m249 = GunPrefab("M249");
+        store.m82a1 = GunPrefab("M82A1");
+        store.railGun1 = GunPrefab("RailGunAssault");
+        store.railGun2 = GunPrefab("RailGunSniper");
 
         var guns = Obj("Guns", p).transform;
         foreach (var w in Weapons)
@@ -166,14 +163,11 @@ public static partial class MenuScene
     }
 
     /// <summary>A gun prefab as the store reads its stats (placeholder values); never spawned here.</summary>
-    static Guns GunStats(string name, float damage, float fireRate, int recoil, float lagTime, float knockBack, int ammo, int bullets = 1)
+    static Guns GunPrefab(string name)
     {
-        var prefab = Engine.CreatePrefab(name);
-        return Add<Guns>(prefab, g =>
-        {
-            g.damage = damage; g.fireRate = fireRate; g.recoil = recoil; g.lagTime = lagTime;
-            g.knockBack = knockBack; g.ammo = ammo; g.bullets = bullets;
-        });
+        var g = Add<Guns>(Engine.CreatePrefab(name));
+        GunStats(g, name);
+        return g;
     }
 
     /// <summary>Each setting is a pair of toggles, On (index 0) and Off (index 1); SettingMenu switches them on once DataBase has loaded.</summary>

@@ -8,6 +8,27 @@ using UnityEngine.UI;
 /// </summary>
 public static class SceneKit
 {
+    /// <summary>
+    /// Placeholder gun values for both scenes: the store's name and the match's (pool) name,
+    /// price (GunInfo.cost), damage, fire rate, recoil, lag, knockback, ammo, pellets, reload seconds.
+    /// </summary>
+    public static readonly (string store, string match, float cost, float damage, float fireRate, int recoil, float lagTime, float knockBack, int ammo, int bullets, float reload)[] GunValues =
+    {
+        ("UMP45", "UMP45", 500, 30, 0.08f, 1, 0.2f, 0, 30, 1, 2), ("Scar", "Scar", 1500, 45, 0.1f, 2, 0.2f, 0, 30, 1, 2.5f),
+        ("AWM", "AWM", 3000, 300, 1.2f, 8, 1, 0.5f, 5, 1, 3), ("M870", "M870", 1200, 40, 0.8f, 6, 0.5f, 0.5f, 8, 8, 3),
+        ("AK12", "AK12", 2000, 50, 0.1f, 3, 0.2f, 0, 30, 1, 2.5f), ("SPAS12", "SPAS12", 2500, 35, 0.3f, 5, 0.4f, 0.3f, 8, 8, 3),
+        ("M249", "M249", 4000, 35, 0.07f, 2, 0.2f, 0, 100, 1, 5), ("M82A1", "M82A1", 5000, 400, 0.8f, 9, 1, 1, 10, 1, 3.5f),
+        ("RailGunAssault", "RailGun1", 18000, 150, 0.2f, 2, 0.5f, 0.3f, 20, 1, 3), ("RailGunSniper", "RailGun2", 25000, 1000, 1.5f, 10, 1.5f, 1, 4, 1, 4),
+    };
+
+    /// <summary>Gives a Guns component the placeholder values of the gun named (store or match name).</summary>
+    public static void GunStats(global::Guns g, string name)
+    {
+        var v = Array.Find(GunValues, x => x.store == name || x.match == name);
+        g.damage = v.damage; g.fireRate = v.fireRate; g.recoil = v.recoil; g.lagTime = v.lagTime;
+        g.knockBack = v.knockBack; g.ammo = v.ammo; g.bullets = v.bullets; g.reloadTime = v.reload;
+    }
+
     public static GameObject Obj(string name, Transform parent = null, Vector3 position = default(Vector3))
     {
         var go = new GameObject(name);

@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Component> comps = new List<Component>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly HashSet<Component> awoken = new HashSet<Component>();
         static readonly HashSet<Component> enabledCalled = new HashSet<Component>();
         static readonly HashSet<Component> started = new HashSet<Component>();
@@ -253,14 +253,14 @@ namespace UnityEngine
 
         // ---------------- destroy ----------------
 
-        internal static void ScheduleDestroy(Object obj, float delay) { pendingDestroy.Add((obj, Time.time + delay)); }
+        internal static void ScheduleDestroy(Object obj) { pendingDestroy.Add(obj); }
 
-        /// <summary>Carries out the destroys whose time has come; the host calls it after its own input too.</summary>
+        /// <summary>Carries out the destroys asked for so far; the host calls it after its own input too.</summary>
         public static void FlushDestroys()
         {
-            var due = pendingDestroy.Where(p => p.at <= Time.time + 1e-4f).ToList();
-            pendingDestroy.RemoveAll(p => p.at <= Time.time + 1e-4f);
-            foreach (var p in due) if (p.obj) DestroyNow(p.obj);
+            var due = pendingDestroy.ToList();
+            pendingDestroy.Clear();
+            foreach (var obj in due) if (obj) DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -303,7 +303,7 @@ namespace UnityEngine
             string name = pendingScene;
             pendingScene = null;
             foreach (var root in SceneRoots().Where(r => !r.keepOnLoad)) DestroyNow(root);
-            pendingDestroy.RemoveAll(p => !p.obj);
+            pendingDestroy.RemoveAll(o => !o);
             ActiveScene = name;
             Build(sceneBuilders[name]);
             SceneLoaded?.Invoke(name);
@@ -323,7 +323,7 @@ namespace UnityEngine
                 foreach (var pair in map.ToList()) if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
                 copy.transform.parentTransform = null;
                 copy.transform.localPosition = position ?? source.transform.position;
-                copy.transform.localRotation = rotation ?? source.transform.rotation;
+                copy.transform.rotation = rotation ?? source.transform.rotation;
             });
             return original is GameObject ? copy : map[original];
         }
@@ -407,9 +407,8 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static int frameCount { get; private set; }
-        internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
-        internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
+        internal static void Advance(float dt) { deltaTime = dt; time += dt; }
+        internal static void Reset() { time = 0; deltaTime = 0; }
     }
 
     public static class Debug
@@ -417,16 +416,15 @@ namespace UnityEngine
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end) { }
     }
 
-    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, LinuxPlayer, Android }
+    public enum RuntimePlatform { WindowsEditor, Android }
 
     public static class Application
     {
-        /// <summary>The host sets the platform the game believes it runs on (Android for the phone build).</summary>
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        /// <summary>The platform the game believes it runs on: Android, the phone build.</summary>
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
         /// <summary>The folder for saves: the UNITY_PERSISTENT_DATA_PATH environment variable, else the user's data folder.</summary>
         public static string persistentDataPath

@@ -15,8 +15,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
     }
 
     public interface IDragHandler
@@ -62,20 +60,20 @@ namespace UnityEngine.EventSystems
     /// <summary>
     /// The scene's event system: the enabled one is current. It knows the selected UI object and,
     /// from the touches the host sets (Input.SetTouch with the UI object under the finger), which
-    /// touch is over UI. The host delivers clicks, typing and drags through it.
+    /// touch is over UI and what a finger presses, drags and releases. The host clicks and types
+    /// through it too.
     /// </summary>
     public class EventSystem : UIBehaviour
     {
         static EventSystem active;
         GameObject selected;
 
-        public static EventSystem current { get { return active ? active : null; } set { active = value; } }
+        public static EventSystem current { get { return active ? active : null; } }
 
         void OnEnable() { active = this; }
         void OnDisable() { if (active == this) active = null; }
 
         public GameObject currentSelectedGameObject { get { return selected ? selected : null; } }
-        public void SetSelectedGameObject(GameObject selectedObject) { selected = selectedObject; }
 
         /// <summary>True while the touch with this finger id is over a live UI object.</summary>
         public bool IsPointerOverGameObject(int pointerId)
@@ -88,32 +86,33 @@ namespace UnityEngine.EventSystems
         /// A finger comes down: as in the engine, the selectable under it (or none) becomes selected,
         /// and the first object from it up to the root with pointer-down handlers is pressed.
         /// </summary>
-        internal void PointerDown(int fingerId, GameObject over, Vector2 position)
+        internal void PointerDown(int fingerId, GameObject over)
         {
             Selectable s = over && over.activeInHierarchy ? over.GetComponentInParent<Selectable>() : null;
             selected = s && s.isActiveAndEnabled ? s.gameObject : null;
             pressed.Remove(fingerId);
             if (!over || !over.activeInHierarchy) return;
             pressed[fingerId] = over;
-            Send<IPointerDownHandler>(over, h => h.OnPointerDown(new PointerEventData(this) { position = position }));
+            Send<IPointerDownHandler>(over, h => h.OnPointerDown(new PointerEventData(this)));
         }
 
-        /// <summary>The finger moves: the object it pressed is dragged.</summary>
-        internal void PointerMove(int fingerId, Vector2 delta)
+        /// <summary>The finger moves: the first object from the one it pressed up to the root with drag handlers is dragged.</summary>
+        internal void PointerMove(int fingerId)
         {
-            if (pressed.TryGetValue(fingerId, out GameObject down)) Drag(down, delta);
+            if (pressed.TryGetValue(fingerId, out GameObject down) && down && down.activeInHierarchy)
+                Send<IDragHandler>(down, h => h.OnDrag(new PointerEventData(this)));
         }
 
         /// <summary>
         /// The finger lifts: the object it pressed gets pointer-up, and a button it pressed is clicked
         /// when the finger lifts over that same button.
         /// </summary>
-        internal void PointerUp(int fingerId, GameObject over, Vector2 position)
+        internal void PointerUp(int fingerId, GameObject over)
         {
             if (!pressed.TryGetValue(fingerId, out GameObject down)) return;
             pressed.Remove(fingerId);
             if (!down || !down.activeInHierarchy) return;
-            Send<IPointerUpHandler>(down, h => h.OnPointerUp(new PointerEventData(this) { position = position }));
+            Send<IPointerUpHandler>(down, h => h.OnPointerUp(new PointerEventData(this)));
             Button button = down.GetComponentInParent<Button>();
             if (button && over && over.GetComponentInParent<Button>() == button) button.Press();
         }
@@ -152,26 +151,6 @@ namespace UnityEngine.EventSystems
             if (!field || !field.isActiveAndEnabled) return false;
             selected = field.gameObject;
             return field.Type(text);
-        }
-
-        /// <summary>
-        /// The host drags over a UI object: the first object from it up to the root that has drag
-        /// handlers gets OnDrag, with the first touch's position and the given delta.
-        /// </summary>
-        public bool Drag(GameObject target, Vector2 delta)
-        {
-            var data = new PointerEventData(this) { delta = delta };
-            if (Input.touchCount > 0) data.position = Input.GetTouch(0).position;
-            if (!target || !target.activeInHierarchy) return false;
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                var handlers = t.gameObject.GetComponents<IDragHandler>();
-                bool any = false;
-                foreach (var h in handlers)
-                    if (!(h is Behaviour b) || b.isActiveAndEnabled) { h.OnDrag(data); any = true; }
-                if (any) return true;
-            }
-            return false;
         }
     }
 }

@@ -7,13 +7,12 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     /// <summary>The keys the scripts ask for (Escape is Android's back key) and what the host presses.</summary>
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public struct Touch
     {
         public int fingerId { get; internal set; }
         public Vector2 position { get; internal set; }
-        public Vector2 deltaPosition { get; internal set; }
         public TouchPhase phase { get; internal set; }
         internal GameObject overUI;
     }
@@ -21,7 +20,7 @@ namespace UnityEngine
     /// <summary>
     /// The touch screen and keys. The host sets touches and key presses before a frame; the scripts
     /// read them during it; at the end of the frame Engine.Frame calls EndFrame: ended touches go,
-    /// the others stay down as Stationary with no delta, and key presses are forgotten.
+    /// the others stay down as Stationary, and key presses are forgotten.
     /// </summary>
     public static partial class Input
     {
@@ -33,22 +32,20 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         /// <summary>
-        /// Host: the finger's state for the next frame. A new finger is added (delta zero), a known one
-        /// moves to the position (its delta adds up until the frame ends). overUI is the UI object under
-        /// the finger, or null; on Began the event system selects the selectable there, or nothing, and
-        /// presses it; Moved drags what was pressed; Ended releases it (a click when over the same button).
+        /// Host: the finger's state for the next frame. A new finger is added, a known one moves to the
+        /// position. overUI is the UI object under the finger, or null; on Began the event system selects
+        /// the selectable there, or nothing, and presses it; Moved drags what was pressed; Ended releases
+        /// it (a click when over the same button).
         /// </summary>
         public static void SetTouch(int fingerId, TouchPhase phase, Vector2 position, GameObject overUI = null)
         {
             int i = touches.FindIndex(t => t.fingerId == fingerId);
-            Vector2 before = i >= 0 ? touches[i].position : position;
             var touch = new Touch { fingerId = fingerId, position = position, phase = phase, overUI = overUI };
-            if (i >= 0 && phase != TouchPhase.Began) touch.deltaPosition = touches[i].deltaPosition + (position - touches[i].position);
             if (i >= 0) touches[i] = touch; else touches.Add(touch);
             if (EventSystem.current == null) return;
-            if (phase == TouchPhase.Began) EventSystem.current.PointerDown(fingerId, overUI, position);
-            else if (phase == TouchPhase.Moved) EventSystem.current.PointerMove(fingerId, position - before);
-            else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) EventSystem.current.PointerUp(fingerId, overUI, position);
+            if (phase == TouchPhase.Began) EventSystem.current.PointerDown(fingerId, overUI);
+            else if (phase == TouchPhase.Moved) EventSystem.current.PointerMove(fingerId);
+            else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) EventSystem.current.PointerUp(fingerId, overUI);
         }
 
         /// <summary>Host: the key goes down in the next frame (GetKeyDown answers true during it).</summary>
@@ -67,7 +64,6 @@ namespace UnityEngine
             {
                 var t = touches[i];
                 t.phase = TouchPhase.Stationary;
-                t.deltaPosition = new Vector2(0f, 0f);
                 touches[i] = t;
             }
             keysDown.Clear();
@@ -80,10 +76,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The screen in pixels; the host may set another size (default 1280 x 720).</summary>
+    /// <summary>The screen in pixels.</summary>
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
     }
 }

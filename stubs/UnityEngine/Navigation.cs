@@ -6,8 +6,7 @@ namespace UnityEngine
     /// <summary>Off-mesh links do not exist here; the struct only answers what the scripts read.</summary>
     public struct OffMeshLinkData
     {
-        public Vector3 startPos { get; internal set; }
-        public Vector3 endPos { get; internal set; }
+        public Vector3 endPos { get { return Vector3.zero; } }
     }
 
     /// <summary>
@@ -21,7 +20,6 @@ namespace UnityEngine
         public float angularSpeed { get; set; } = 120f;
         public float stoppingDistance { get; set; }
         public bool updatePosition { get; set; } = true;
-        public bool updateRotation { get; set; } = true;
 
         [NonSerialized] Vector3 target;
         [NonSerialized] bool hasTarget, stopped;
@@ -32,10 +30,8 @@ namespace UnityEngine
             get { return hasTarget ? target : transform.position; }
             set { target = value; hasTarget = true; }
         }
-        public bool SetDestination(Vector3 target) { destination = target; return true; }
 
         public Vector3 velocity { get { return currentVelocity; } }
-        public float remainingDistance { get { return hasTarget ? Vector3.Distance(transform.position, target) : 0f; } }
 
         public void Stop() { stopped = true; currentVelocity = Vector3.zero; }
         public void Resume() { stopped = false; }
@@ -64,7 +60,7 @@ namespace UnityEngine
             Vector3 dir = toTarget.normalized;
             transform.position = pos + dir * step;
             currentVelocity = dir * (step / dt);
-            if (updateRotation) TurnToward(dir, angularSpeed * dt);
+            TurnToward(dir, angularSpeed * dt);
         }
 
         void TurnToward(Vector3 dir, float maxDegrees)

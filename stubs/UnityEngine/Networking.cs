@@ -15,15 +15,13 @@ namespace UnityEngine.Networking
 
     /// <summary>The id the server gives a spawned object; 0 means not spawned.</summary>
     [Serializable]
-    public struct NetworkInstanceId : IEquatable<NetworkInstanceId>
+    public struct NetworkInstanceId
     {
         readonly uint value;
         public NetworkInstanceId(uint value) { this.value = value; }
-        public uint Value { get { return value; } }
 
         public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) { return a.value == b.value; }
         public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) { return a.value != b.value; }
-        public bool Equals(NetworkInstanceId other) { return value == other.value; }
         public override bool Equals(object obj) { return obj is NetworkInstanceId id && id.value == value; }
         public override int GetHashCode() { return (int)value; }
         public override string ToString() { return value.ToString(); }
@@ -33,15 +31,13 @@ namespace UnityEngine.Networking
     public class NetworkConnection
     {
         public int connectionId;
-        public string address;
-        internal NetworkConnection(int connectionId, string address) { this.connectionId = connectionId; this.address = address; }
+        internal NetworkConnection(int connectionId) { this.connectionId = connectionId; }
     }
 
     /// <summary>The client side of a manager. On the host it is connected at once; a joining client is never answered here.</summary>
     public class NetworkClient
     {
         public bool isConnected { get; internal set; }
-        public string serverIp { get; internal set; }
         internal NetworkConnection connection;
     }
 
@@ -53,8 +49,6 @@ namespace UnityEngine.Networking
 
         public NetworkInstanceId netId { get { return id; } }
         public bool isServer { get { return spawned; } }
-        /// <summary>On the host every spawned object is on the local client too.</summary>
-        public bool isClient { get { return spawned; } }
         public bool isLocalPlayer { get { return localPlayer; } }
     }
 
@@ -63,7 +57,6 @@ namespace UnityEngine.Networking
     {
         NetworkIdentity Identity() { return GetComponent<NetworkIdentity>(); }
         public bool isServer { get { var id = Identity(); return id != null && id.isServer; } }
-        public bool isClient { get { var id = Identity(); return id != null && id.isClient; } }
         public bool isLocalPlayer { get { var id = Identity(); return id != null && id.isLocalPlayer; } }
 
         /// <summary>Called when the object becomes this process's player, after its Awake and before its Start.</summary>
@@ -116,9 +109,7 @@ namespace UnityEngine.Networking
         /// </summary>
         public static void SimulateDisconnect(int connectionId)
         {
-            if (!active) throw new InvalidOperationException("No server is running");
-            if (connectionId == hostConnection.connectionId) throw new ArgumentException("Connection " + connectionId + " is the host's own; use StopHost");
-            var conn = connections.FirstOrDefault(c => c.connectionId == connectionId) ?? new NetworkConnection(connectionId, "remote");
+            var conn = connections.FirstOrDefault(c => c.connectionId == connectionId) ?? new NetworkConnection(connectionId);
             connections.Remove(conn);
             manager.ServerDisconnect(conn);
         }
@@ -127,7 +118,7 @@ namespace UnityEngine.Networking
         {
             active = true;
             manager = owner;
-            hostConnection = new NetworkConnection(0, "localClient");
+            hostConnection = new NetworkConnection(0);
             connections.Add(hostConnection);
             return hostConnection;
         }
@@ -147,7 +138,6 @@ namespace UnityEngine.Networking
         internal static void AddPlayerForConnection(NetworkConnection conn, GameObject player)
         {
             var identity = player.GetComponent<NetworkIdentity>();
-            if (identity == null) { Debug.LogError("AddPlayer: " + player + " has no NetworkIdentity"); return; }
             identity.owner = conn;
             Spawn(player);
             if (conn != hostConnection) return;
@@ -174,14 +164,11 @@ namespace UnityEngine.Networking
             SceneManager.LoadScene(sceneName);
         }
 
+        /// <summary>A fresh world (Engine.Reset): no server, no manager, netIds from 1 again; the objects are gone already.</summary>
         internal static void ResetNetworking()
         {
             spawnedObjects.Clear();
-            connections.Clear();
-            active = false;
-            manager = null;
-            hostConnection = null;
-            changingToScene = readyScene = null;
+            Shutdown();
             lastNetId = 0;
             NetworkManager.singleton = null;
         }
@@ -196,7 +183,6 @@ namespace UnityEngine.Networking
     {
         public static NetworkManager singleton;
         public string networkAddress = "localhost";
-        public GameObject playerPrefab;
         [field: NonSerialized] public NetworkClient client { get; private set; }
         /// <summary>The scene hosting or joining started from; StopHost / StopClient go back to it.</summary>
         [NonSerialized] internal string startScene = "";
@@ -222,7 +208,7 @@ namespace UnityEngine.Networking
             startScene = Engine.ActiveScene;
             var conn = NetworkServer.Listen(this);
             ServerStarted();
-            client = new NetworkClient { isConnected = true, serverIp = "localhost", connection = conn };
+            client = new NetworkClient { isConnected = true, connection = conn };
             ServerConnect(conn);
             ServerAddPlayer(conn);
             return client;
@@ -233,7 +219,7 @@ namespace UnityEngine.Networking
             if (client != null) { Debug.LogWarning("NetworkManager: client already started"); return client; }
             startScene = Engine.ActiveScene;
             Debug.Log("NetworkManager StartClient address:" + networkAddress);
-            client = new NetworkClient { serverIp = networkAddress };
+            client = new NetworkClient();
             return client;
         }
 
@@ -252,8 +238,6 @@ namespace UnityEngine.Networking
             ReturnToOfflineScene();
         }
 
-        public bool IsClientConnected() { return client != null && client.isConnected; }
-
         void LeaveAsClient()
         {
             var left = client;
@@ -271,10 +255,7 @@ namespace UnityEngine.Networking
         internal virtual string OfflineScene { get { return startScene; } }
         internal virtual void ServerStarted() { }
         internal virtual void ServerConnect(NetworkConnection conn) { }
-        internal virtual void ServerAddPlayer(NetworkConnection conn)
-        {
-            if (playerPrefab != null) NetworkServer.AddPlayerForConnection(conn, (GameObject)Instantiate(playerPrefab, Vector3.zero, Quaternion.identity));
-        }
+        internal virtual void ServerAddPlayer(NetworkConnection conn) { }
         internal virtual void ServerDisconnect(NetworkConnection conn) { NetworkServer.DestroyPlayersForConnection(conn); }
         internal virtual void ServerSceneReady(string scene) { }
         internal virtual void ClientDisconnect(NetworkConnection conn) { }
@@ -291,7 +272,7 @@ namespace UnityEngine.Networking
         public GameObject gamePlayerPrefab;
         public string lobbyScene = "";
         public string playScene = "";
-        public int maxPlayers = 4;
+        const int MaxPlayers = 4;
         [NonSerialized] public NetworkLobbyPlayer[] lobbySlots = new NetworkLobbyPlayer[0];
 
         public virtual void OnLobbyServerConnect(NetworkConnection conn) { }
@@ -299,18 +280,14 @@ namespace UnityEngine.Networking
         public virtual void OnLobbyClientDisconnect(NetworkConnection conn) { }
 
         internal override string OfflineScene { get { return string.IsNullOrEmpty(lobbyScene) ? startScene : lobbyScene; } }
-        internal override void ServerStarted() { lobbySlots = new NetworkLobbyPlayer[maxPlayers]; }
+        internal override void ServerStarted() { lobbySlots = new NetworkLobbyPlayer[MaxPlayers]; }
         internal override void ServerConnect(NetworkConnection conn) { OnLobbyServerConnect(conn); }
 
         internal override void ServerAddPlayer(NetworkConnection conn)
         {
-            if (lobbyPlayerPrefab == null) { Debug.LogError("NetworkLobbyManager: no lobby player prefab"); return; }
             int slot = Array.FindIndex(lobbySlots, p => p == null);
-            if (slot < 0) { Debug.LogWarning("NetworkLobbyManager: no free lobby slot"); return; }
             var go = (GameObject)Instantiate(lobbyPlayerPrefab.gameObject, Vector3.zero, Quaternion.identity);
-            var player = go.GetComponent<NetworkLobbyPlayer>();
-            player.slot = (byte)slot;
-            lobbySlots[slot] = player;
+            lobbySlots[slot] = go.GetComponent<NetworkLobbyPlayer>();
             DontDestroyOnLoad(go);
             NetworkServer.AddPlayerForConnection(conn, go);
         }
@@ -336,7 +313,6 @@ namespace UnityEngine.Networking
         internal override void ServerSceneReady(string scene)
         {
             if (scene != playScene) return;
-            if (gamePlayerPrefab == null) { Debug.LogError("NetworkLobbyManager: no game player prefab"); return; }
             foreach (var lobbyPlayer in lobbySlots.Where(p => p != null).ToList())
             {
                 var conn = lobbyPlayer.GetComponent<NetworkIdentity>().owner;
@@ -347,7 +323,6 @@ namespace UnityEngine.Networking
 
     public class NetworkLobbyPlayer : NetworkBehaviour
     {
-        [NonSerialized] public byte slot;
         [NonSerialized] public bool readyToBegin;
 
         /// <summary>Tells the lobby manager hosting this player that it is ready to begin.</summary>

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
@@ -28,6 +26,7 @@ namespace UnityEngine
     /// <summary>
     /// A collider's shape in world space is a core (a point, a segment or an oriented box) grown by
     /// a radius; queries measure distances to the core. Only enabled colliders on live objects count.
+    /// The core is the upright segment of Capsule unless a shape overrides the geometry (sphere, box).
     /// </summary>
     public abstract class Collider : Component
     {
@@ -38,49 +37,37 @@ namespace UnityEngine
 
         internal bool Active { get { return enabled && !destroyed && go != null && go.Live; } }
 
-        /// <summary>The point of the core nearest to p.</summary>
-        internal abstract Vector3 ClosestCorePoint(Vector3 p);
-        internal virtual float CoreRadius { get { return 0f; } }
-        internal bool Contains(Vector3 p) { return (p - ClosestCorePoint(p)).magnitude <= CoreRadius + 1e-5f; }
+        /// <summary>The upright capsule of CapsuleCollider and CharacterController (along the transform's Y).</summary>
+        internal virtual (Vector3 center, float radius, float height) Capsule { get { return default; } }
 
-        /// <summary>Where a ray from outside first enters the shape (dir is unit length); a ray starting inside hits nothing.</summary>
-        internal abstract bool RayEntry(Vector3 origin, Vector3 dir, out float t, out Vector3 normal);
+        internal virtual float CoreRadius { get { return Capsule.radius; } }
+        internal bool Contains(Vector3 p) { return (p - ClosestCorePoint(p)).magnitude <= CoreRadius + 1e-5f; }
 
         /// <summary>The Rigidbody this collider moves with (on its object or a parent), if any.</summary>
         internal Rigidbody Body { get { return go.GetComponentInParent<Rigidbody>(); } }
 
-        internal static float MaxAbs(float a, float b) { return MathF.Max(MathF.Abs(a), MathF.Abs(b)); }
-
-        // ---- capsule geometry, shared by CapsuleCollider and CharacterController ----
-
-        internal float CapsuleRadius(float radius, int axis)
+        void CapsuleSegment(out Vector3 a, out Vector3 b)
         {
-            Vector3 s = transform.lossyScale;
-            return radius * (axis == 0 ? MaxAbs(s.y, s.z) : axis == 1 ? MaxAbs(s.x, s.z) : MaxAbs(s.x, s.y));
-        }
-
-        void CapsuleSegment(Vector3 center, float radius, float height, int axis, out Vector3 a, out Vector3 b)
-        {
-            Vector3 s = transform.lossyScale;
-            Vector3 unit = axis == 0 ? Vector3.right : axis == 1 ? Vector3.up : Vector3.forward;
-            float along = MathF.Abs(axis == 0 ? s.x : axis == 1 ? s.y : s.z);
-            float half = MathF.Max(0f, height * along * 0.5f - CapsuleRadius(radius, axis));
-            Vector3 c = transform.TransformPoint(center), d = transform.rotation * unit * half;
+            var (center, radius, height) = Capsule;
+            float half = MathF.Max(0f, height * 0.5f - radius);
+            Vector3 c = transform.TransformPoint(center), d = transform.rotation * Vector3.up * half;
             a = c - d; b = c + d;
         }
 
-        internal Vector3 CapsuleClosest(Vector3 p, Vector3 center, float radius, float height, int axis)
+        /// <summary>The point of the core nearest to p.</summary>
+        internal virtual Vector3 ClosestCorePoint(Vector3 p)
         {
-            CapsuleSegment(center, radius, height, axis, out Vector3 a, out Vector3 b);
+            CapsuleSegment(out Vector3 a, out Vector3 b);
             return Physics.ClosestOnSegment(p, a, b);
         }
 
-        internal bool CapsuleRay(Vector3 origin, Vector3 dir, Vector3 center, float radius, float height, int axis, out float t, out Vector3 normal)
+        /// <summary>Where a ray from outside first enters the shape (dir is unit length); a ray starting inside hits nothing.</summary>
+        internal virtual bool RayEntry(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
         {
             t = float.PositiveInfinity; normal = Vector3.zero;
             if (Contains(origin)) return false;
-            float r = CapsuleRadius(radius, axis);
-            CapsuleSegment(center, radius, height, axis, out Vector3 a, out Vector3 b);
+            float r = Capsule.radius;
+            CapsuleSegment(out Vector3 a, out Vector3 b);
             Vector3 ab = b - a;
             float len = ab.magnitude;
             if (len > 1e-6f)
@@ -109,18 +96,13 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
 
-        Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
-        internal override float CoreRadius
-        {
-            get { Vector3 s = transform.lossyScale; return radius * MathF.Max(MathF.Abs(s.x), MaxAbs(s.y, s.z)); }
-        }
-        internal override Vector3 ClosestCorePoint(Vector3 p) { return WorldCenter; }
+        internal override float CoreRadius { get { return radius; } }
+        internal override Vector3 ClosestCorePoint(Vector3 p) { return transform.position; }
         internal override bool RayEntry(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
         {
-            Vector3 c = WorldCenter;
+            Vector3 c = transform.position;
             normal = Vector3.zero;
             if (!Physics.RaySphere(origin, dir, c, CoreRadius, out t)) return false;
             normal = (origin + dir * t - c).normalized;
@@ -128,23 +110,16 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A segment (along X, Y or Z: direction 0, 1, 2) grown by a radius.</summary>
+    /// <summary>An upright segment (along the transform's Y) grown by a radius.</summary>
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-
-        internal override float CoreRadius { get { return CapsuleRadius(radius, direction); } }
-        internal override Vector3 ClosestCorePoint(Vector3 p) { return CapsuleClosest(p, center, radius, height, direction); }
-        internal override bool RayEntry(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
-        {
-            return CapsuleRay(origin, dir, center, radius, height, direction, out t, out normal);
-        }
+        internal override (Vector3 center, float radius, float height) Capsule { get { return (center, radius, height); } }
     }
 
-    /// <summary>A box oriented by its transform, sized by size times the lossy scale.</summary>
+    /// <summary>A box oriented by its transform.</summary>
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -152,7 +127,7 @@ namespace UnityEngine
 
         Vector3 HalfExtents
         {
-            get { Vector3 e = Vector3.Scale(size, transform.lossyScale) * 0.5f; return new Vector3(MathF.Abs(e.x), MathF.Abs(e.y), MathF.Abs(e.z)); }
+            get { Vector3 e = size * 0.5f; return new Vector3(MathF.Abs(e.x), MathF.Abs(e.y), MathF.Abs(e.z)); }
         }
 
         internal override Vector3 ClosestCorePoint(Vector3 p)
@@ -200,14 +175,14 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = ~0;
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+        internal static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         internal static readonly List<Collider> colliders = new List<Collider>();
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static Physics()
         {
-            Engine.EngineReset += () => { colliders.Clear(); touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); };
+            Engine.EngineReset += () => { colliders.Clear(); touching.Clear(); };
         }
 
         static IEnumerable<Collider> Live(int layerMask)
@@ -217,29 +192,28 @@ namespace UnityEngine
 
         // ---------------- queries ----------------
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo,
-            float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
         {
             return Nearest(origin, direction, maxDistance, layerMask, null, out hitInfo);
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
         {
             return Nearest(ray.origin, ray.direction, maxDistance, layerMask, null, out hitInfo);
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask)
         {
             return Linecast(start, end, out RaycastHit hit, layerMask);
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
         {
             return Nearest(start, end - start, (end - start).magnitude, layerMask, null, out hitInfo);
         }
 
         /// <summary>Every collider touching the sphere, in no particular order.</summary>
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
             return Live(layerMask).Where(c => (position - c.ClosestCorePoint(position)).magnitude <= radius + c.CoreRadius).ToArray();
         }
@@ -350,7 +324,6 @@ namespace UnityEngine
         bool kinematic;
 
         public float mass { get; set; } = 1f;
-        public bool useGravity { get; set; } = true;
         public Vector3 velocity { get; set; }
         public bool isKinematic
         {
@@ -359,22 +332,15 @@ namespace UnityEngine
         }
 
         /// <summary>A force acts for one physics step of the engine (0.02 s), as if applied in the next FixedUpdate.</summary>
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force)
         {
-            if (kinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * (FixedStep / mass); break;
-                case ForceMode.Acceleration: velocity += force * FixedStep; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
+            if (!kinematic) velocity += force * (FixedStep / mass);
         }
 
         internal override void EngineFrame(float dt)
         {
             if (kinematic) return;
-            if (useGravity) velocity += Physics.gravity * dt;
+            velocity += Physics.gravity * dt;
             Vector3 pos = transform.position, v = velocity, move = v * dt;
             Func<Collider, bool> skip = c => c.isTrigger || c.transform.IsChildOf(transform);
             bool grounded = false;
@@ -415,13 +381,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-
-        internal override float CoreRadius { get { return CapsuleRadius(radius, 1); } }
-        internal override Vector3 ClosestCorePoint(Vector3 p) { return CapsuleClosest(p, center, radius, height, 1); }
-        internal override bool RayEntry(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
-        {
-            return CapsuleRay(origin, dir, center, radius, height, 1, out t, out normal);
-        }
+        internal override (Vector3 center, float radius, float height) Capsule { get { return (center, radius, height); } }
 
         /// <summary>Moves the transform by motion (no sliding along walls here); nothing happens while disabled.</summary>
         public void Move(Vector3 motion)

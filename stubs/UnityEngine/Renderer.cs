@@ -11,16 +11,15 @@ namespace UnityEngine
         public Material(string name) { this.name = name; }
     }
 
-    /// <summary>Draws nothing; it is "visible" while enabled, on a layer the main camera draws, with its object's position in that camera's view.</summary>
+    /// <summary>Draws nothing; it is "visible" on a layer the main camera draws, with its object's position in that camera's view.</summary>
     public partial class Renderer : Component
     {
         static readonly Dictionary<MonoBehaviour, bool> seen = new Dictionary<MonoBehaviour, bool>();
 
         static Renderer() { Engine.EngineReset += () => seen.Clear(); }
 
-        public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public bool isVisible { get { return enabled && !destroyed && go.Live && Camera.MainSees(go.layer, transform.position); } }
+        public bool isVisible { get { return !destroyed && go.Live && Camera.MainSees(go.layer, transform.position); } }
 
         /// <summary>
         /// Called once a frame by the loop, after LateUpdate: scripts declaring OnBecameVisible /
@@ -46,14 +45,11 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
     public class LineRenderer : Renderer
     {
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetWidth(float start, float end) { }
     }
 
     /// <summary>
@@ -68,7 +64,7 @@ namespace UnityEngine
         public Camera() { all.Add(this); }
 
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
+        public float nearClipPlane { get; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         /// <summary>The layers the camera sees (1 &lt;&lt; layer); renderers on other layers are never visible to it.</summary>
         public int cullingMask { get; set; } = -1;
@@ -117,9 +113,9 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing is drawn, so the fog the scripts set is not kept.</summary>
     public static class RenderSettings
     {
-        static RenderSettings() { Engine.EngineReset += () => fogEndDistance = 300f; }
-        public static float fogEndDistance { get; set; } = 300f;
+        public static float fogEndDistance { set { } }
     }
 }

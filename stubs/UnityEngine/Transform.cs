@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Transform hierarchy with local and world position, rotation and scale.
+// Stand-in for the Unity engine: Transform hierarchy with local and world position and rotation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,20 +13,16 @@ namespace UnityEngine
         [NonSerialized] internal List<Transform> children = new List<Transform>();
         Vector3 localPos;
         Quaternion localRot = Quaternion.identity;
-        Vector3 scale = Vector3.one;
 
         internal void CopyFrom(Transform other)
         {
-            localPos = other.localPos; localRot = other.localRot; scale = other.scale;
+            localPos = other.localPos; localRot = other.localRot;
             parentTransform = other.parentTransform; children = other.children;
             if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
             foreach (var c in children) c.parentTransform = this;
         }
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = Unit(value); } }
-        public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -46,21 +42,15 @@ namespace UnityEngine
             return m < 1e-5f ? Quaternion.identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return parentTransform == null ? scale : Vector3.Scale(parentTransform.lossyScale, scale); } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
-        public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            Vector3 s = lossyScale, local = Quaternion.Inverse(rotation) * (p - position);
-            return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
-        }
+        /// <summary>Nothing sets a scale here, so every transform keeps scale one.</summary>
+        public Vector3 TransformPoint(Vector3 p) { return position + rotation * p; }
+        public Vector3 InverseTransformPoint(Vector3 p) { return Quaternion.Inverse(rotation) * (p - position); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -82,7 +72,6 @@ namespace UnityEngine
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
@@ -97,12 +86,6 @@ namespace UnityEngine
             if (worldPositionStays) { position = pos; rotation = rot; }
             if (wasLive && !go.Live) foreach (var t in SelfAndDescendants()) Engine.Deactivated(t.go);
             else if (!wasLive && go.Live) Engine.Activate(go);
-        }
-        public void SetAsLastSibling()
-        {
-            if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Add(this);
         }
 
         /// <summary>Finds a descendant by a relative path "a/b", inactive ones included.</summary>

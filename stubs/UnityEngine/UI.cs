@@ -54,20 +54,11 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public Color normalColor, highlightedColor;
 
         public static ColorBlock defaultColorBlock
         {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = new Color(1f, 1f, 1f, 1f),
-                    highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f),
-                    pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f),
-                    disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
-                };
-            }
+            get { return new ColorBlock { normalColor = new Color(1f, 1f, 1f, 1f), highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f) }; }
         }
     }
 
@@ -86,7 +77,10 @@ namespace UnityEngine.UI
 
     public class Image : Graphic { }
 
-    /// <summary>A UI control the user can press; it answers only while active and enabled.</summary>
+    /// <summary>
+    /// A UI control the user can press; it answers only while active and enabled. The controls keep
+    /// their events in writable fields: Instantiate copies those (listeners included), not readonly ones.
+    /// </summary>
     public class Selectable : UIBehaviour
     {
         ColorBlock colorBlock = ColorBlock.defaultColorBlock;
@@ -98,7 +92,7 @@ namespace UnityEngine.UI
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
         ButtonClickedEvent clicked = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
+        public ButtonClickedEvent onClick { get { return clicked; } }
 
         /// <summary>A click as the user makes it: only an active, enabled button raises onClick.</summary>
         internal bool Press()
@@ -115,7 +109,7 @@ namespace UnityEngine.UI
 
         bool on;
         ToggleEvent changed = new ToggleEvent();
-        public ToggleEvent onValueChanged { get { return changed; } set { changed = value; } }
+        public ToggleEvent onValueChanged { get { return changed; } }
 
         /// <summary>Setting a new value raises onValueChanged with it.</summary>
         public bool isOn
@@ -145,12 +139,12 @@ namespace UnityEngine.UI
         float min, max = 1f, current;
         bool whole;
         SliderEvent changed = new SliderEvent();
-        public SliderEvent onValueChanged { get { return changed; } set { changed = value; } }
+        public SliderEvent onValueChanged { get { return changed; } }
 
         /// <summary>Changing the range or wholeNumbers re-fits the value quietly, as the inspector does.</summary>
-        public float minValue { get { return min; } set { min = value; current = Fit(current); } }
-        public float maxValue { get { return max; } set { max = value; current = Fit(current); } }
-        public bool wholeNumbers { get { return whole; } set { whole = value; current = Fit(current); } }
+        public float minValue { set { min = value; current = Fit(current); } }
+        public float maxValue { set { max = value; current = Fit(current); } }
+        public bool wholeNumbers { set { whole = value; current = Fit(current); } }
 
         /// <summary>Clamped to [minValue, maxValue], rounded when wholeNumbers; a new value raises onValueChanged.</summary>
         public float value
@@ -187,27 +181,17 @@ namespace UnityEngine.UI
 
         public Text textComponent;
         public Graphic placeholder;
-        string textValue = "";
         SubmitEvent endEdit = new SubmitEvent();
-        public SubmitEvent onEndEdit { get { return endEdit; } set { endEdit = value; } }
+        public SubmitEvent onEndEdit { get { return endEdit; } }
 
-        public string text
-        {
-            get { return textValue; }
-            set
-            {
-                textValue = value ?? "";
-                if (textComponent) textComponent.text = textValue;
-                if (placeholder) placeholder.enabled = textValue.Length == 0;
-            }
-        }
-
-        /// <summary>The user types the whole text and leaves the field: text is set, then onEndEdit is raised.</summary>
+        /// <summary>The user types the whole text and leaves the field: the text shows, then onEndEdit is raised.</summary>
         internal bool Type(string typed)
         {
             if (!isActiveAndEnabled) return false;
-            text = typed;
-            endEdit.Invoke(textValue);
+            string text = typed ?? "";
+            if (textComponent) textComponent.text = text;
+            if (placeholder) placeholder.enabled = text.Length == 0;
+            endEdit.Invoke(text);
             return true;
         }
     }

@@ -29,9 +29,7 @@ public static partial class LabScene
         Button("Complete", gunSelectPanel, "Complete", gunSelect, "CompleteSelect");
         gunSelect.gunSelectInital = choice;
         gunSelect.lastGun = choice[0];
-        var dark = choice[0].GetComponent<Button>().colors;
-        dark.normalColor = dark.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1);
-        choice[0].GetComponent<Button>().colors = dark;
+        Dark(choice[0].GetComponent<Button>());
 
         // The mercenary's controls: fire while the finger is down, aim, reload by tapping the gun,
         // the two grenades.

@@ -281,11 +281,4 @@ public static partial class MenuScene
 
     static void Translate(Text text, string textChinese) { texts.Add(text); chinese.Add(textChinese); }
     static void Translate(Button button, string textChinese) { Translate(button.transform.Find("Text").GetComponent<Text>(), textChinese); }
-
-    static void Dark(Button b)
-    {
-        var colors = b.colors;
-        colors.normalColor = colors.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1f);
-        b.colors = colors;
-    }
 }

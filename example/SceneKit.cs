@@ -90,4 +90,12 @@ public static class SceneKit
         if (target != null) s.onValueChanged.AddPersistentListener(target, method);
         return s;
     }
+
+    /// <summary>Tints a button dark, as the pressed one of a group shows.</summary>
+    public static void Dark(Button b)
+    {
+        var colors = b.colors;
+        colors.normalColor = colors.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1f);
+        b.colors = colors;
+    }
 }

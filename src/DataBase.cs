@@ -144,7 +144,7 @@ public class DataBase : MonoBehaviour
     public void Save()
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(Application.persistentDataPath + "PlayerInfo.dat");
+        FileStream file = File.Create(Application.persistentDataPath + "/PlayerInfo.dat");
         PlayerData data = new PlayerData();
         data.moneyD = money;
         data.playerNameD = playerName;
@@ -185,13 +185,13 @@ public class DataBase : MonoBehaviour
     public void Load()
     {
         // Without a save file, the inspector defaults stay in place.
-        if(File.Exists(Application.persistentDataPath + "PlayerInfo.dat"))
+        if(File.Exists(Application.persistentDataPath + "/PlayerInfo.dat"))
         {
             BinaryFormatter bf = new BinaryFormatter();
             // The binder accepts only PlayerData, so any other type in the file makes Deserialize
             // throw.
             bf.Binder = new PlayerDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + "PlayerInfo.dat", FileMode.Open);
+            FileStream file = File.Open(Application.persistentDataPath + "/PlayerInfo.dat", FileMode.Open);
             PlayerData data = (PlayerData)bf.Deserialize(file);
             file.Close();
 

@@ -187,12 +187,13 @@ public class MenuTests : World
         db.money = 100; db.moneyTemp = 50; db.mercenaries = 3; db.mercenariesTemp = 2; db.ump45 = 1; db.ump45Temp = 4;
         DataBase.Commander = true;
         db.Save(); db.Inital(); db.Load();
+        Assert.True(File.Exists(Path.Combine(dataPath, "PlayerInfo.dat"))); // inside the data folder
         Assert.Equal((150f, 0, 15, 5, false), (db.money, db.moneyTemp, db.mercenaries, db.ump45, DataBase.Commander));
         db.mercenaries = 14; db.mercenariesTemp = 3;
         db.Save(); db.Load();
         Assert.Equal(17, db.mercenaries);
 
-        using (var file = File.Create(Application.persistentDataPath + "PlayerInfo.dat"))
+        using (var file = File.Create(Path.Combine(dataPath, "PlayerInfo.dat")))
 #pragma warning disable SYSLIB0011
             new BinaryFormatter().Serialize(file, new Forged());
 #pragma warning restore SYSLIB0011

@@ -362,6 +362,7 @@ public class LobbyPlayer : NetworkLobbyPlayer
         }
         if (hPlayer)
         {
+            bool refused = false;
             for (int i = 0; i < startMenu.player.Length; i += 1)
             {
                 if (i == lastIndex)    // Remove last state
@@ -382,12 +383,23 @@ public class LobbyPlayer : NetworkLobbyPlayer
                 {
                     switch (i)
                     {
-                        case 0: if (ServerLobbyData.havePlayerServer1) { RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer1 = hPlayer; ServerLobbyData.connectionID1 = lastStateID; RpcChangeServerCallback(true); } break;
-                        case 1: if (ServerLobbyData.havePlayerServer2) { RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer2 = hPlayer; ServerLobbyData.connectionID2 = lastStateID; RpcChangeServerCallback(true); } break;
-                        case 2: if (ServerLobbyData.havePlayerServer3) { RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer3 = hPlayer; ServerLobbyData.connectionID3 = lastStateID; RpcChangeServerCallback(true); } break;
-                        case 3: if (ServerLobbyData.havePlayerServer4) { RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer4 = hPlayer; ServerLobbyData.connectionID4 = lastStateID; RpcChangeServerCallback(true); } break; 
+                        case 0: if (ServerLobbyData.havePlayerServer1) { refused = true; RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer1 = hPlayer; ServerLobbyData.connectionID1 = lastStateID; RpcChangeServerCallback(true); } break;
+                        case 1: if (ServerLobbyData.havePlayerServer2) { refused = true; RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer2 = hPlayer; ServerLobbyData.connectionID2 = lastStateID; RpcChangeServerCallback(true); } break;
+                        case 2: if (ServerLobbyData.havePlayerServer3) { refused = true; RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer3 = hPlayer; ServerLobbyData.connectionID3 = lastStateID; RpcChangeServerCallback(true); } break;
+                        case 3: if (ServerLobbyData.havePlayerServer4) { refused = true; RpcChangeServerCallback(false); } else { ServerLobbyData.havePlayerServer4 = hPlayer; ServerLobbyData.connectionID4 = lastStateID; RpcChangeServerCallback(true); } break; 
                         default: break;
                     }
+                }
+            }
+            if (refused)    // Restore last state
+            {
+                switch (lastIndex)
+                {
+                    case 0: ServerLobbyData.connectionID1 = lastStateID; break;
+                    case 1: ServerLobbyData.connectionID2 = lastStateID; break;
+                    case 2: ServerLobbyData.connectionID3 = lastStateID; break;
+                    case 3: ServerLobbyData.connectionID4 = lastStateID; break;
+                    default: break;
                 }
             }
         }

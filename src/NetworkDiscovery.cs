@@ -124,6 +124,8 @@ public class NetworkDiscovery : MonoBehaviour
 
         byte err;
         NetworkTransport.SetBroadcastCredentials(hostId, m_BroadcastKey, m_BroadcastVersion, m_BroadcastSubVersion, out err);
+        // StopBroadcast drops the receive buffer, so a client started again gets a new one.
+        msgInBuffer = new byte[kMaxBroadcastMsgSize];
 
         running = true;
         m_IsClient = true;

@@ -56,6 +56,12 @@ public class LobbyTests : World
         Run("click " + Slots + "Back", "wait 0.1");
         Assert.Null(NetworkManager.singleton.client);
         Assert.Contains("StartMenu2 hidden", Run("show /Canvas/StartMenu2"));
+
+        NetworkDiscovery.broadCast.StopBroadcast();
+        NetworkDiscovery.broadCast.StartAsClient(); // listening again without Initialize
+        OtherHost("Carol:1.2.0");
+        Run("wait 0.1");
+        Assert.Equal("Carol", NetworkDiscovery.broadCast.playerName);
     }
 
     [Theory]
@@ -79,9 +85,12 @@ public class LobbyTests : World
         Assert.True(DataBase.Soldier && !DataBase.Commander);
 
         ServerLobbyData.havePlayerServer1 = true; // someone else took the commander slot
+        ServerLobbyData.connectionID3 = 5; // as a remote player on connection 5 holds slot 3
         Run("click " + Slots + "Player1", "wait 1");
         Assert.True(DataBase.Soldier);
         Assert.Contains("(Mercenary) No Name", Run("show " + Slots + "Player3"));
+        NetworkServer.SimulateDisconnect(5); // the refused player keeps its slot, so leaving frees it
+        Assert.False(ServerLobbyData.havePlayerServer3);
     }
 
     [Theory]

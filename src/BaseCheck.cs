@@ -56,6 +56,8 @@ public class BaseCheck : MonoBehaviour
         // Ties, including zero against zero, fall to the else branch and stop capturing.
         if(huAmount >= 1 && huAmount > zbAmount)
         {
+            // The other side's count is cleared, so its next lead restarts its timer.
+            lastZbAmount = 0;
             // Capturing continues while another side owns the base, or while the owner's progress
             // is still above zero.
             if(camp != "Human" || percent != 0)
@@ -65,6 +67,8 @@ public class BaseCheck : MonoBehaviour
                 if (lastHuAmount != huAmount)
                 {
                     lastHuAmount = huAmount;
+                    // On a neutral base each side builds its own progress, from zero.
+                    if (camp == "Neutral" && captureType == "Zombie") percent = 0;
                     captureType = "Human";
                     CancelInvoke("Capturing");
                     // More units tick faster: 1 unit every 0.5 s (50 s to reach 100%), 2 every 0.2
@@ -88,11 +92,13 @@ public class BaseCheck : MonoBehaviour
         }
         else if(zbAmount >= 1 && zbAmount > huAmount)
         {
+            lastHuAmount = 0;
             if(camp != "Zombie" || percent != 0)
             {
                 if (lastZbAmount != zbAmount)
                 {
                     lastZbAmount = zbAmount;
+                    if (camp == "Neutral" && captureType == "Human") percent = 0;
                     captureType = "Zombie";
                     CancelInvoke("Capturing");
                     switch (zbAmount)

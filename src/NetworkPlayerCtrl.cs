@@ -324,7 +324,8 @@ public class NetworkPlayerCtrl : NetworkBehaviour {
 	// FIRST TIME A TUNNEL TO RECORD HUMAN BASE OR ZOMBIE
 	[Command]
 	public void CmdSendFirstBaseMessage (string baseName, string campType) {
-		GameEnd.endScript.humanBaseAmount++;
+		if (campType == "Zombie") GameEnd.endScript.zombieBaseAmount++;
+		else GameEnd.endScript.humanBaseAmount++;
 		RpcFirstCamp (baseName, campType);
 	}
 

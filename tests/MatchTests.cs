@@ -23,14 +23,16 @@ public class MatchTests : World
     static GameEnd End { get { return GameEnd.endScript; } }
 
     /// <summary>Colliders a base counts: tag AI / Player on layer 8, Enemy on layer 9.</summary>
-    static void Units(BaseCheck at, string tag, int count)
+    static GameObject[] Units(BaseCheck at, string tag, int count)
     {
+        var units = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            var u = new GameObject(tag) { tag = tag, layer = tag == "Enemy" ? 9 : 8 };
+            var u = units[i] = new GameObject(tag) { tag = tag, layer = tag == "Enemy" ? 9 : 8 };
             u.transform.position = at.transform.position + new Vector3(i, 0, 2);
             u.AddComponent<CapsuleCollider>();
         }
+        return units;
     }
 
     static int Percent(BaseCheck b)
@@ -76,6 +78,9 @@ public class MatchTests : World
         Run("wait 2");
         Assert.Equal(1, Bases.Count(b => b.camp == "Human"));
         Assert.Equal(1, Bases.Count(b => b.camp == "Zombie"));
+        var neutral = Bases.First(b => b.camp == "Neutral");
+        ctrl.CmdSendFirstBaseMessage(neutral.transform.parent.name, "Zombie"); // a first claim counts for its side
+        Assert.Equal(("Zombie", 1, 2), (neutral.camp, End.humanBaseAmount, End.zombieBaseAmount));
         Assert.False(firstUnit.activeSelf); // the first unit goes back to the pool after 2 s
         Assert.Contains("CommanderHelp hidden", Run("show /Canvas/Help/CommanderHelp"));
         Run("click /Canvas/Help/SoldierHelp/OK", "wait 0.2");
@@ -156,6 +161,23 @@ public class MatchTests : World
         Run("wait 1");
         Assert.Equal(tie, Percent(b));
         Assert.Equal("Neutral", b.camp);
+    }
+
+    [Fact]
+    public void OnANeutralBaseEachSideCapturesFromZeroAndALeadRegainedRestartsItsTimer()
+    {
+        StartMatch(1);
+        Run("wait 1");
+        var b = Bases.First(x => x.camp == "Neutral");
+        Units(b, "AI", 1);
+        Run("wait 2");
+        Assert.InRange(Percent(b), 3, 5);
+        var mutants = Units(b, "Enemy", 2); // the mutants lead, with no tie between
+        Run("wait 0.5");
+        Assert.InRange(Percent(b), 1, 3);
+        foreach (var m in mutants) m.transform.position = Far;
+        Run("wait 2"); // the human leads again with the same count: 1% each 0.5 s, from zero
+        Assert.InRange(Percent(b), 3, 5);
     }
 
     [Fact]

@@ -260,18 +260,17 @@ public class Guns : NetworkBehaviour
 							if (clientPFire == true) 
 							{
 								//客户端玩家运行，服务器回弹运行计算
-								cameraSimPos2.x = cameraSimPos2.x + Random.Range(-0.03f, 0.03f);
-								// Each pellet adds its offset on top of the earlier ones because
-								// cameraSimPos2 is not reset inside the loop, so the spread grows
-								// with the pellet index.
-								cameraSimPos2.y = cameraSimPos2.y + Random.Range(-0.03f, 0.03f);
-								cameraSimPos2.z = cameraSimPos2.z + Random.Range(-0.03f, 0.03f);
+								// Each pellet takes its own offset from the point the client sent.
+								Vector3 pelletPos = cameraSimPos2;
+								pelletPos.x = pelletPos.x + Random.Range(-0.03f, 0.03f);
+								pelletPos.y = pelletPos.y + Random.Range(-0.03f, 0.03f);
+								pelletPos.z = pelletPos.z + Random.Range(-0.03f, 0.03f);
 							
 								// The server rebuilds the client's aim from the two points the
 								// client sent: its camera position and a point 2 units ahead of
 								// it.
 								ray.origin = cameraSimPos1;
-								ray.direction = cameraSimPos2 - cameraSimPos1;
+								ray.direction = pelletPos - cameraSimPos1;
 							}
 							else
 							{
@@ -858,8 +857,11 @@ public class Guns : NetworkBehaviour
 	/*判断枪械是否关闭*/
 	void OnDisable()
 	{
-		// A disabled object keeps its Invoke calls running, so the firing loop is cancelled here;
-		// the invoked and aiFiring flags are not reset.
+		// A disabled object keeps its Invoke calls running, so the firing loops are cancelled here
+		// and their flags reset, so that they start again once the gun is enabled.
 		CancelInvoke ("Fire");
+		CancelInvoke ("ClientPlayerFireSim");
+		invoked = false;
+		aiFiring = false;
 	}
 }

@@ -7,6 +7,6 @@ using UnityEngine.EventSystems;
 public class NewBehaviourScript : MonoBehaviour, IDragHandler {
 	public void OnDrag(PointerEventData eventData) 
 	{
-		gameObject.transform.position = Input.GetTouch(0).position;
+		gameObject.transform.position = eventData.position;
 	}
 }

@@ -424,7 +424,7 @@ public class PlayerControl : NetworkBehaviour
 					{
 						if (EventSystem.current.IsPointerOverGameObject (0)) 
 						{
-							if(!EventSystem.current.currentSelectedGameObject.CompareTag("GroupUI"))
+							if(!EventSystem.current.currentSelectedGameObject || !EventSystem.current.currentSelectedGameObject.CompareTag("GroupUI"))
 							{
 								cmdMoveEnable = false;
 							}
@@ -445,7 +445,7 @@ public class PlayerControl : NetworkBehaviour
 				{
 					if (!DataBase.Soldier && !detailInitializing) 
 					{
-						if (Vector2.Distance (Input.GetTouch (tA).position, cmdFirstTouchPos) > 10.0f) 
+						if (Vector2.Distance (Input.GetTouch (0).position, cmdFirstTouchPos) > 10.0f) 
 						{
 							isTouchMoved = true;
 						}
@@ -455,13 +455,13 @@ public class PlayerControl : NetworkBehaviour
 							{
 								if (firstTouchDetail) 
 								{
-									touchPositionRotate = Input.GetTouch (tA).position;
+									touchPositionRotate = Input.GetTouch (0).position;
 									firstTouchDetail = false;
 								}
-								currentPositionRotate = Input.GetTouch (tA).position - touchPositionRotate;
+								currentPositionRotate = Input.GetTouch (0).position - touchPositionRotate;
 								cameraTransform.Rotate (-currentPositionRotate.y * Time.deltaTime * sightSpeed, 0.0f, 0.0f);
 								cameraTransform.Rotate (0.0f, currentPositionRotate.x * Time.deltaTime * 2.0f * sightSpeed, 0f, Space.World);
-								touchPositionRotate = Input.GetTouch (tA).position;
+								touchPositionRotate = Input.GetTouch (0).position;
 								if (cameraTransform.eulerAngles.x > 60.0f) 
 								{
 									if (cameraTransform.eulerAngles.x < 330.0f) 
@@ -473,12 +473,12 @@ public class PlayerControl : NetworkBehaviour
 							else 
 							{
 								if (firstTouchDetail) {
-									touchPosition = Input.GetTouch (tA).position;
+									touchPosition = Input.GetTouch (0).position;
 									firstTouchDetail = false;
 								}
-								currentPosition = Input.GetTouch (tA).position - touchPosition;
+								currentPosition = Input.GetTouch (0).position - touchPosition;
 								cameraTransform.Translate (new Vector3 (-currentPosition.x * 0.2f, 0f, -currentPosition.y * 0.2f), Space.World);
-								touchPosition = Input.GetTouch (tA).position;
+								touchPosition = Input.GetTouch (0).position;
 								if (cameraTransform.position.x > 100.0f || cameraTransform.position.x < -190.0f) 
 								{
 									cameraTransform.Translate (new Vector3 (currentPosition.x * 0.2f, 0f, 0f), Space.World);
@@ -616,7 +616,7 @@ public class PlayerControl : NetworkBehaviour
 								}
 								else if (isPointerOverGo) 
 								{
-									if (selectedUI.name == "GroupUI(Clone)") 
+									if (selectedUI && selectedUI.name == "GroupUI(Clone)") 
 									{
 										groupCtrlUI.SetActive (true);
 										baseCtrlUI.SetActive (false);
@@ -808,8 +808,8 @@ public class PlayerControl : NetworkBehaviour
 		playerState = player.GetComponent<PlayerState> ();
 		playerState.TurnToPlayerControl ();
 		playerState.gun.GetComponent<Guns> ().TurnToPlayerControl ();
-		player.transform.rotation = new Quaternion (0.0f, 0.0f, 0.0f, 0.0f);
-		cameraTransform.rotation = new Quaternion (0.0f, 0.0f, 0.0f, 0.0f);
+		player.transform.rotation = Quaternion.identity;
+		cameraTransform.rotation = Quaternion.identity;
 	}
 
 	public void ShootAction()

@@ -58,6 +58,7 @@ public class PlayTests : World
     public void J16_CommanderClaimsBuildsSelectsMovesAndDetailsAGroup()
     {
         Match(1);
+        Tap(Vector3.zero, "/Canvas/Score"); // a UI object that is no button: nothing is selected
         int n = Enumerable.Range(1, 7).First(i => BaseOf(i).camp == "Neutral");
         Tap(Game.Find("/Tunnel" + n).transform.position);
         Assert.Equal("Human", BaseOf(n).camp);
@@ -210,9 +211,18 @@ public class PlayTests : World
         mutant.ZbUnderAttack(mutant.transform.position, 0, 0, 5000);
         Run("wait 9");
         Assert.Equal(30, soldier.gunScript.ammo);
-        soldier.Damaged(100);
+        Mutant(new Vector3(-65, 0, 35));
+        Run("wait 1");
+        soldier.Damaged(100); // shot while firing
         Assert.True(soldier.isDead);
         Assert.Equal(1, GameEnd.endScript.deadTimes);
+
+        Run("wait 10.5"); // back in its pool, then the next squad takes it (and the host's first unit) and shoots
+        Mutant(new Vector3(-65, 0, 35));
+        NetworkPlayerCtrl.networkCtrl.CmdCreatGroup(new Vector3(-65, 0, 45), 2, new[] { 2, 0, 0, 0, 0, 0, 0, 0, 0, 0 });
+        Run("wait 1");
+        Assert.True(soldier.gameObject.activeSelf);
+        Assert.True(soldier.gunScript.ammo < 30);
     }
 
     [Fact]
@@ -326,7 +336,7 @@ public class PlayTests : World
         var me = PlayerControl.player;
         Run("touch 0 began 200 200", "touch 0 moved 200 300", "wait 0.6");
         Assert.True(me.GetComponent<AudioSource>().isPlaying);
-        Run("touch 0 ended 200 300", "touch 3 began 100 600 " + SU + "Radar", "touch 3 moved 300 500", "touch 3 ended 300 500");
+        Run("touch 3 began 100 600 " + SU + "Radar", "touch 3 moved 300 500", "touch 3 ended 300 500", "touch 0 ended 200 300");
         Assert.Equal(new Vector3(300, 500, 0), Game.Find(SU + "Radar").transform.position);
 
         var lift = Game.Find("/Elevator/Platform").transform;
@@ -365,5 +375,15 @@ public class PlayTests : World
         Assert.Empty(GeneratedNetworkCode._ReadArrayInt32_None(r));
         Assert.Equal(new[] { "Group 7", "", "雇佣兵" }, GeneratedNetworkCode._ReadArrayString_None(r));
         Assert.Empty(GeneratedNetworkCode._ReadArrayString_None(r));
+
+        // Over 65535 items the count is cut to 16 bits and only that many items follow.
+        w = new NetworkWriter();
+        GeneratedNetworkCode._WriteArrayInt32_None(w, Enumerable.Range(0, 65538).ToArray());
+        GeneratedNetworkCode._WriteArrayString_None(w, Enumerable.Repeat("s", 65537).ToArray());
+        GeneratedNetworkCode._WriteArrayInt32_None(w, new[] { 9 });
+        r = new NetworkReader(w.ToArray());
+        Assert.Equal(new[] { 0, 1 }, GeneratedNetworkCode._ReadArrayInt32_None(r));
+        Assert.Equal(new[] { "s" }, GeneratedNetworkCode._ReadArrayString_None(r));
+        Assert.Equal(new[] { 9 }, GeneratedNetworkCode._ReadArrayInt32_None(r));
     }
 }

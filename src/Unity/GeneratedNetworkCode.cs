@@ -38,10 +38,11 @@ public class GeneratedNetworkCode
             writer.Write((UInt16)0);
             return;
         }
-        // The count is cut to 16 bits, so the readers here handle at most 65535 items.
+        // The count is cut to 16 bits and only that many items follow, so the readers here
+        // handle at most 65535 items and stay in step.
         UInt16 n = (UInt16)value.Length;
         writer.Write(n);
-        for (UInt16 i = 0; i < value.Length; i++)
+        for (UInt16 i = 0; i < n; i++)
         {
             writer.WritePackedUInt32((UInt32)value[i]);
         }
@@ -59,7 +60,7 @@ public class GeneratedNetworkCode
         }
         UInt16 n = (UInt16)value.Length;
         writer.Write(n);
-        for (UInt16 i = 0; i < value.Length; i += 1)
+        for (UInt16 i = 0; i < n; i += 1)
         {
             writer.WritePackedUInt32((UInt32)value[i]);
         }
@@ -89,7 +90,7 @@ public class GeneratedNetworkCode
         }
         UInt16 n = (UInt16)value.Length;
         writer.Write(n);
-        for (UInt16 i = 0; i < value.Length; i++)
+        for (UInt16 i = 0; i < n; i++)
         {
             writer.Write(value[i]);
         }
@@ -104,7 +105,7 @@ public class GeneratedNetworkCode
         }
         UInt16 n = (UInt16)value.Length;
         writer.Write(n);
-        for (UInt16 i = 0; i < value.Length; i += 1)
+        for (UInt16 i = 0; i < n; i += 1)
         {
             writer.WritePackedUInt32((UInt32)value[i]);
         }
@@ -119,7 +120,7 @@ public class GeneratedNetworkCode
         }
         UInt16 n = (UInt16)value.Length;
         writer.Write(n);
-        for (UInt16 i = 0; i < value.Length; i += 1)
+        for (UInt16 i = 0; i < n; i += 1)
         {
             writer.WritePackedUInt32((UInt32)value[i]);
         }

@@ -15,6 +15,9 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        /// <summary>The screen position of the finger, as the event happens.</summary>
+        public Vector2 position { get; set; }
     }
 
     public interface IDragHandler
@@ -97,10 +100,10 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>The finger moves: the first object from the one it pressed up to the root with drag handlers is dragged.</summary>
-        internal void PointerMove(int fingerId)
+        internal void PointerMove(int fingerId, Vector2 position)
         {
             if (pressed.TryGetValue(fingerId, out GameObject down) && down && down.activeInHierarchy)
-                Send<IDragHandler>(down, h => h.OnDrag(new PointerEventData(this)));
+                Send<IDragHandler>(down, h => h.OnDrag(new PointerEventData(this) { position = position }));
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace UnityEngine
             if (i >= 0) touches[i] = touch; else touches.Add(touch);
             if (EventSystem.current == null) return;
             if (phase == TouchPhase.Began) EventSystem.current.PointerDown(fingerId, overUI);
-            else if (phase == TouchPhase.Moved) EventSystem.current.PointerMove(fingerId);
+            else if (phase == TouchPhase.Moved) EventSystem.current.PointerMove(fingerId, position);
             else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) EventSystem.current.PointerUp(fingerId, overUI);
         }
 

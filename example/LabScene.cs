@@ -22,7 +22,7 @@ public static partial class LabScene
     static Transform endPanel;
     static ObjectPool radarUnits;
 
-    /// <summary>The role UI (J16-J18): buttons and their wiring, built inside the same scene build.</summary>
+    /// <summary>The role UI: buttons and their wiring, built inside the same scene build.</summary>
     static partial void BuildRoleUI();
 
     // Layers the scripts test: players 8, mutant bodies 9, mutant heads 10, ground 11, tap pads 12, base triggers 13.

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
 
-/// <summary>The lobby, J8-J11: host, find and join, slots, level and start.</summary>
+/// <summary>The lobby: host, find and join, slots, level and start.</summary>
 public class LobbyTests : World
 {
     const string Slots = "/Canvas/StartMenu2/";

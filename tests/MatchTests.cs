@@ -4,7 +4,7 @@ using UnityEngine.Networking;
 using Xunit;
 
 /// <summary>
-/// The match, J12-J15 and J19: started from the lobby as host on a mercenary slot, so the
+/// The match: started from the lobby as host on a mercenary slot, so the
 /// computer commands the soldiers' side too.
 /// </summary>
 public class MatchTests : World
@@ -64,7 +64,7 @@ public class MatchTests : World
     }
 
     [Fact]
-    public void J12_TheLobbyStartsTheMatchWithHostControlFirstUnitClockAndComputerCommanders()
+    public void TheLobbyStartsTheMatchWithHostControlFirstUnitClockAndComputerCommanders()
     {
         StartMatch(1);
         var ctrl = NetworkPlayerCtrl.networkCtrl;
@@ -89,7 +89,7 @@ public class MatchTests : World
     }
 
     [Fact]
-    public void J13_TheClockCountsDownInTwoDigitsAndAtZeroTheMatchIsLostAndSaved()
+    public void TheClockCountsDownInTwoDigitsAndAtZeroTheMatchIsLostAndSaved()
     {
         StartMatch(2);
         Assert.Contains("text=\"19:5", Run("show /Canvas/Clock/Text"));
@@ -113,7 +113,7 @@ public class MatchTests : World
     }
 
     [Fact]
-    public void J14_RetakingTheFifthBaseMovesBothTotalsWinsAndSavesBonusAndUnlock()
+    public void RetakingTheFifthBaseMovesBothTotalsWinsAndSavesBonusAndUnlock()
     {
         StartMatch(1);
         Run("wait 3"); // the mutants' tunnel starts building
@@ -214,7 +214,7 @@ public class MatchTests : World
     }
 
     [Fact]
-    public void J15_ComputerCommandersBuildSquadsAndPacksThatMoveAndDisbandWhenEmpty()
+    public void ComputerCommandersBuildSquadsAndPacksThatMoveAndDisbandWhenEmpty()
     {
         StartMatch(1);
         AIGroup squad = null, pack = null;
@@ -268,7 +268,7 @@ public class MatchTests : World
     }
 
     [Fact]
-    public void J19_AHunterChasesSpitsAndHitsTheNearestPlayerAndEnemySpawnAddsCrushers()
+    public void AHunterChasesSpitsAndHitsTheNearestPlayerAndEnemySpawnAddsCrushers()
     {
         StartMatch(1);
         var soldier = Unit(NetworkPlayerCtrl.networkCtrl.unitSync, "Soldiers", Far);

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The main menu's jobs J1-J7, driven through the example's input lines.</summary>
+/// <summary>The main menu's jobs, driven through the example's input lines.</summary>
 public class MenuTests : World
 {
     const string M = "/Canvas/Military/", S = "/Canvas/Store/", Set = "/Canvas/Settings/";
@@ -17,7 +17,7 @@ public class MenuTests : World
     void Shows(string path, string part) { Assert.Contains(part, Run("show " + path)); }
 
     [Fact]
-    public void J1_MainMenuOpensOnePanelAtATimeAndTheBackKeyAsksToExit()
+    public void MainMenuOpensOnePanelAtATimeAndTheBackKeyAsksToExit()
     {
         Run("click /Canvas/Buttons/Store");
         Shows("/Canvas/Store", "shown");
@@ -44,7 +44,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J2_NameShowsTheStoredNameAndKeepsATypedOne()
+    public void NameShowsTheStoredNameAndKeepsATypedOne()
     {
         DataBase.playerName = "";
         Game.Boot();
@@ -57,7 +57,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J3_SettingPairsKeepOneOnSaveAndTakeEffect()
+    public void SettingPairsKeepOneOnSaveAndTakeEffect()
     {
         Run("click /Canvas/Buttons/Settings", "wait 1.2");
         Shows(Set + "AutoFire/On", "on=True");
@@ -79,7 +79,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J4_RecruitingSpendsMoneyOnlyWhenThereIsEnough()
+    public void RecruitingSpendsMoneyOnlyWhenThereIsEnough()
     {
         Run("click /Canvas/Buttons/Military", "wait 0.1");
         Shows("/Canvas/Money", "text=\"20000C\"");
@@ -102,7 +102,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J4_AFinishedRewardedAdAdds30000AndSaves()
+    public void AFinishedRewardedAdAdds30000AndSaves()
     {
         Advertisement.SetReadyForTest(true, ShowResult.Finished);
         try { Run("click /Canvas/Buttons/Military", "click " + M + "Ads", "click " + M + "Sure/AdsRemind/Yes"); }
@@ -114,7 +114,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J5_StoreShowsStatsAndBuysOnlyASelectedAffordableGun()
+    public void StoreShowsStatsAndBuysOnlyASelectedAffordableGun()
     {
         Run("click /Canvas/Buttons/Store", "wait 0.1", "click " + S + "Buy");
         Shows(S + "Guns/UMP45/Cost", "text=\"500C\"");
@@ -143,7 +143,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J6_HelpKeepsOnePageOpenAndLanguageOneSwitchesToChinese()
+    public void HelpKeepsOnePageOpenAndLanguageOneSwitchesToChinese()
     {
         const string H = "/Canvas/Help/";
         Run("click /Canvas/Buttons/Help", "click " + H + "Buttons/Commander", "click " + H + "Buttons/Commander");
@@ -162,7 +162,7 @@ public class MenuTests : World
     }
 
     [Fact]
-    public void J7_ASecondStartShowsWhatTheFirstLeft()
+    public void ASecondStartShowsWhatTheFirstLeft()
     {
         Run("type /Canvas/Name Ann", "wait 0.2",
             "click /Canvas/Buttons/Store", "click " + S + "Guns/AK12", "slide " + S + "Slider 2", "click " + S + "Buy", "click " + S + "Sure/Enough/Yes",
@@ -181,7 +181,7 @@ public class MenuTests : World
     [Serializable] class Forged { public float moneyD = 1e9f; }
 
     [Fact]
-    public void J7_SaveAddsTempEarningsKeeps15MercenariesAndLoadRefusesOtherTypes()
+    public void SaveAddsTempEarningsKeeps15MercenariesAndLoadRefusesOtherTypes()
     {
         var db = DataBase.dataBaseScript;
         db.money = 100; db.moneyTemp = 50; db.mercenaries = 3; db.mercenariesTemp = 2; db.ump45 = 1; db.ump45Temp = 4;

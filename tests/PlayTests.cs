@@ -6,7 +6,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The player's own roles in a match and what goes with them, J16-J18 and J20-J24.</summary>
+/// <summary>The player's own roles in a match and what goes with them.</summary>
 public class PlayTests : World
 {
     const string CU = "/Canvas/CommanderUI/", SU = "/Canvas/SoldierUI/", Base = CU + "Base/";
@@ -55,7 +55,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J16_CommanderClaimsBuildsSelectsMovesAndDetailsAGroup()
+    public void CommanderClaimsBuildsSelectsMovesAndDetailsAGroup()
     {
         Match(1);
         Tap(Vector3.zero, "/Canvas/Score"); // a UI object that is no button: nothing is selected
@@ -95,7 +95,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J16_BuildingIsRefusedWithNothingQueuedOrTooFewMercenariesAndCancelReturnsStock()
+    public void BuildingIsRefusedWithNothingQueuedOrTooFewMercenariesAndCancelReturnsStock()
     {
         Match(1);
         int n = Enumerable.Range(1, 7).First(i => BaseOf(i).camp == "Neutral");
@@ -119,7 +119,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J17_MercenaryChoosesAGunMovesFiresReloadsAimsDiesChoosesAgainAndExits()
+    public void MercenaryChoosesAGunMovesFiresReloadsAimsDiesChoosesAgainAndExits()
     {
         Stock(false);
         Match(2);
@@ -174,7 +174,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J17_GrenadeBlastHurtsOnlyMutantsInRangeAndTheFreezeGrenadeFreezes()
+    public void GrenadeBlastHurtsOnlyMutantsInRangeAndTheFreezeGrenadeFreezes()
     {
         Stock(false);
         Match(2);
@@ -197,7 +197,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J18_ComputerSoldiersShootVisibleMutantsFallBackReloadAndDie()
+    public void ComputerSoldiersShootVisibleMutantsFallBackReloadAndDie()
     {
         Match(1);
         NetworkPlayerCtrl.networkCtrl.CmdCreatGroup(new Vector3(-65, 0, 45), 1, new[] { 1, 0, 0, 0, 0, 0, 0, 0, 0, 0 });
@@ -226,7 +226,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J20_DamageEarnsMoneyInThreeTiers()
+    public void DamageEarnsMoneyInThreeTiers()
     {
         Match(2);
         var n = NetworkPlayerCtrl.networkCtrl;
@@ -246,7 +246,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J21_RadarMarkersNameTagsAndTheAimedEnemy()
+    public void RadarMarkersNameTagsAndTheAimedEnemy()
     {
         Match(2);
         Run("click " + SU + "GunSelect/Complete", "wait 0.5");
@@ -288,7 +288,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J22_ClientCopiesFollowTheHostsUnitsGroupsAndGrenades()
+    public void ClientCopiesFollowTheHostsUnitsGroupsAndGrenades()
     {
         Match(2);
         var n = NetworkPlayerCtrl.networkCtrl;
@@ -323,7 +323,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J23_BackgroundCameraWalkSoundRadarDragElevatorAndPoolGrowth()
+    public void BackgroundCameraWalkSoundRadarDragElevatorAndPoolGrowth()
     {
         var strip = Get<RectTransform>("/Canvas/Background/Mask1");
         float x = strip.offsetMin.x;
@@ -355,7 +355,7 @@ public class PlayTests : World
     }
 
     [Fact]
-    public void J24_IntAndStringArraysRoundTripWithPackedNegativesAndEmptyOrNull()
+    public void IntAndStringArraysRoundTripWithPackedNegativesAndEmptyOrNull()
     {
         var w = new NetworkWriter();
         int[] ints = { -1, 0, 127, 128, int.MinValue, int.MaxValue };

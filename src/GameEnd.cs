@@ -34,12 +34,12 @@ public class GameEnd : MonoBehaviour
         if (isVictory)
         {
             victoryExtraMoney = (int)(DataBase.dataBaseScript.moneyTemp * 0.5f);
-            DataBase.dataBaseScript.moneyTemp = DataBase.dataBaseScript.moneyTemp + victoryExtraMoney;
+            DataBase.dataBaseScript.moneyTemp += victoryExtraMoney;
             if (DataBase.dataBaseScript.mutantLvlMax < 10)
             {
                 if (DataBase.dataBaseScript.mutantLvlCurrent == DataBase.dataBaseScript.mutantLvlMax)
                 {
-                    DataBase.dataBaseScript.mutantLvlMax = DataBase.dataBaseScript.mutantLvlMax + 1;
+                    DataBase.dataBaseScript.mutantLvlMax++;
                     isUnlocked = true;
                     DataBase.dataBaseScript.selling = true;
                 }

@@ -70,7 +70,7 @@ public class GroupData : NetworkBehaviour {
 
 				for (int i = 0; i < buildAmount; i++) 
 				{
-					unitObj = (GameObject)Instantiate (unitSync);
+					unitObj = Instantiate (unitSync);
 					NetworkServer.Spawn (unitObj);
 					unitSyncScript = unitObj.GetComponent<UnitSync> ();
 					unitSyncScript.unitNetID = unitNetID;
@@ -130,7 +130,7 @@ public class GroupData : NetworkBehaviour {
 
 				for (int i = 0; i < buildAmount; i++) 
 				{
-					unitObj = (GameObject)Instantiate (unitSync);
+					unitObj = Instantiate (unitSync);
 					NetworkServer.Spawn (unitObj);
 					unitSyncScript = unitObj.GetComponent<UnitSync> ();
 					unitSyncScript.unitNetID = unitNetID;

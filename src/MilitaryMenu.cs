@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using System.Collections.Generic;
-using System;
 using UnityEngine.Advertisements;
 
 /// <summary>
@@ -31,9 +29,6 @@ public class MilitaryMenu : MonoBehaviour
 	public int[] weaponAmount;
 
 	DataBase gameData;
-
-	static Dictionary<String,  int> ga;
-	static Dictionary<String,  int> gb;
 
 	// Use this for initialization
 	void Start ()

@@ -132,7 +132,7 @@ public class NetworkPlayerCtrl : NetworkBehaviour {
 	// ---------------------------- START PLAYER UNIT ----------------------------- //
 	[Command]
 	public void CmdStartTpsPlayer (string selectedGun, Vector3 spawnPos, string playerName) {
-		unitObj = (GameObject)Instantiate (unitSync);
+		unitObj = Instantiate (unitSync);
 		NetworkServer.Spawn (unitObj);
 		unitSyncScript = unitObj.GetComponent<UnitSync> ();
 

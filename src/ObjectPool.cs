@@ -20,7 +20,7 @@ public class ObjectPool : MonoBehaviour
 		for (int i = 0; i < amount; i++) 
 		{
 			//创建实例
-			GameObject obj = (GameObject)Instantiate(poolObject);
+			GameObject obj = Instantiate(poolObject);
 			//关闭实例对象
 			obj.SetActive(false);
 			//将实例添加到池中
@@ -45,7 +45,7 @@ public class ObjectPool : MonoBehaviour
 		if (willGrow == true) 
 		{
 			//创建实例
-			GameObject obj = (GameObject)Instantiate(poolObject);
+			GameObject obj = Instantiate(poolObject);
 			//将实例添加到池中
 			pool.Add(obj);
 			//返回创建的实例

@@ -526,11 +526,11 @@ public class PlayerControl : NetworkBehaviour
 									ray = cameraComponent.ScreenPointToRay (Input.GetTouch (0).position);
 									if (Physics.Raycast (ray, out hit, 1000.0f, (1 << 11 | 1 << 12))) 
 									{
-										if ((hit.transform.parent).CompareTag ("Tunnel"))
+										if (hit.transform.parent.CompareTag ("Tunnel"))
 										{
 											if (DataBase.groupData) 
 											{
-												NetworkPlayerCtrl.networkCtrl.CmdMoveGroup (DataBase.groupData.gameObject.name, (hit.transform.parent).GetComponent<TunnelControl> ().targetPos.position);
+												NetworkPlayerCtrl.networkCtrl.CmdMoveGroup (DataBase.groupData.gameObject.name, hit.transform.parent.GetComponent<TunnelControl> ().targetPos.position);
 												RadioSound.radioSound.Move ();
 											}
 											else 
@@ -540,7 +540,7 @@ public class PlayerControl : NetworkBehaviour
 												consoleUI.SetActive (true);
 											}
 										}
-										else if ((hit.transform.parent).CompareTag ("Base")) 
+										else if (hit.transform.parent.CompareTag ("Base")) 
 										{
 											if (DataBase.groupData) 
 											{
@@ -549,7 +549,7 @@ public class PlayerControl : NetworkBehaviour
 											}
 											else 
 											{
-												BaseCheck baseCheck = (hit.transform.parent.FindChild("Base")).GetComponent<BaseCheck> ();
+												BaseCheck baseCheck = hit.transform.parent.FindChild("Base").GetComponent<BaseCheck> ();
 												if (firstBase) 
 												{
 													if (baseCheck.camp == "Neutral") 
@@ -557,7 +557,7 @@ public class PlayerControl : NetworkBehaviour
 														groupCtrlUI.SetActive (false);
 														consoleUI.SetActive (false);
 														baseCtrlUI.SetActive (true);
-														gunSelect.CommanderGunRefresh ((hit.transform.parent).GetComponent<TunnelControl> ());
+														gunSelect.CommanderGunRefresh (hit.transform.parent.GetComponent<TunnelControl> ());
 														baseCheck.camp = "Human";
 														baseCheck.baseUI_image.color = Color.green;
 														baseCheck.baseUI_text.color = Color.green;
@@ -582,7 +582,7 @@ public class PlayerControl : NetworkBehaviour
 													groupCtrlUI.SetActive (false);
 													consoleUI.SetActive (false);
 													baseCtrlUI.SetActive (true);
-													gunSelect.CommanderGunRefresh ((hit.transform.parent).GetComponent<TunnelControl> ());
+													gunSelect.CommanderGunRefresh (hit.transform.parent.GetComponent<TunnelControl> ());
 												}
 												else 
 												{
@@ -759,7 +759,7 @@ public class PlayerControl : NetworkBehaviour
 		tunnelList.Clear ();
 		if(isServerCtrl)
 		{
-			unitObj = Instantiate (unitSync) as GameObject;
+			unitObj = Instantiate (unitSync);
 			NetworkServer.Spawn (unitObj);
 			UnitSync unitSyncTemp = unitObj.GetComponent<UnitSync> ();
 			unitSyncTemp.selectedGun = selectedGun;
@@ -789,8 +789,8 @@ public class PlayerControl : NetworkBehaviour
 			StartCoroutine (EnableObstacle ());
 		}
 		player.GetComponent<NavMeshAgent> ().enabled = false;
-		(player.GetComponent<CharacterController> () as CharacterController).enabled = true;
-		(player.GetComponent<CapsuleCollider> () as CapsuleCollider).enabled = false;
+		player.GetComponent<CharacterController> ().enabled = true;
+		player.GetComponent<CapsuleCollider> ().enabled = false;
 		redPoint.SetActive (true);
 		if (!DataBase.dataBaseScript.autoFire) 
 		{fire.SetActive (true);}
@@ -872,7 +872,7 @@ public class PlayerControl : NetworkBehaviour
 					enemyHpDisplay.text = hitHP.collider.GetComponent<EnemyState>().hp.ToString();
 					enemyHpImage.enabled = true;
 					enemyTypeDisplay.enabled = true;
-					if((int)hitHP.collider.GetComponent<EnemyState>().enemyType == 0)
+					if(hitHP.collider.GetComponent<EnemyState>().enemyType == EnemyState.EnemyType.Normal)
 					{
 						if (DataBase.dataBaseScript.language == 0) {
 							enemyTypeDisplay.text = "Mutant";
@@ -903,7 +903,7 @@ public class PlayerControl : NetworkBehaviour
 					enemyHpDisplay.text = hitHP.collider.GetComponent<HeadCollider>().enemy.GetComponent<EnemyState>().hp.ToString();
 					enemyHpImage.enabled = true;
 					enemyTypeDisplay.enabled = true;
-					if((int)hitHP.collider.GetComponent<HeadCollider>().enemy.GetComponent<EnemyState>().enemyType == 0)
+					if(hitHP.collider.GetComponent<HeadCollider>().enemy.GetComponent<EnemyState>().enemyType == EnemyState.EnemyType.Normal)
 					{
 						if (DataBase.dataBaseScript.language == 0) {
 							enemyTypeDisplay.text = "Mutant";
@@ -987,8 +987,8 @@ public class PlayerControl : NetworkBehaviour
 		enemyHP.SetActive (false);
 		playerHP.SetActive (false);
 		mucusedUI.SetActive (false);
-		(player.GetComponent<CharacterController> () as CharacterController).enabled = false;
-		(player.GetComponent<CapsuleCollider> () as CapsuleCollider).enabled = true;
+		player.GetComponent<CharacterController> ().enabled = false;
+		player.GetComponent<CapsuleCollider> ().enabled = true;
 		player.GetComponent<NavMeshObstacle> ().enabled = false;
 		player.GetComponent<PlayerState> ().TurnToAIControl ();
 		player.GetComponent<PlayerState>().gun.GetComponent<Guns> ().TurnToAIControl ();
@@ -1304,7 +1304,7 @@ public class PlayerControl : NetworkBehaviour
 
 	public void ServerFirstCreatUnit()
 	{
-		unitObj = Instantiate (unitSync) as GameObject;
+		unitObj = Instantiate (unitSync);
 		NetworkServer.Spawn (unitObj);
 		firstUnitSync = unitObj.GetComponent<UnitSync> ();
 		firstUnitSync.selectedGun = "UMP45";

@@ -105,7 +105,7 @@ public class Radar : MonoBehaviour
 					// Scales linearly inside the range and clamps at the edge. For example, on the
 					// soldier radar 50 m maps to 45×50/100 = 22.5 units, and anything at 100 m or
 					// more sits at 45. The commander radar uses 90 over 150 m.
-					Vector3 temp = radarBaseDir*45*(float)distance/100;
+					Vector3 temp = radarBaseDir*45*distance/100;
 					radarBaseTrans[i].localPosition = new Vector2(temp.x,temp.z);
 				}else{
 					Vector3 temp = radarBaseDir*45;
@@ -113,7 +113,7 @@ public class Radar : MonoBehaviour
 				}
 			}else{
 				if(distance<150){
-					Vector3 temp = radarBaseDir*90*(float)distance/150;
+					Vector3 temp = radarBaseDir*90*distance/150;
 					radarBaseTrans[i].localPosition = new Vector2(temp.x,temp.z);
 				}else{
 					Vector3 temp = radarBaseDir*90;

@@ -28,7 +28,7 @@ public class RadarUnit : MonoBehaviour {
     /// </summary>
     public void Inital(GameObject obj, bool isHumanObj, Transform cameraTransform)
     {
-        selfTrans = base.transform;
+        selfTrans = transform;
         targetTrans = obj.transform;
         cameraTrans = cameraTransform;
         isHuman = isHumanObj;

@@ -60,11 +60,11 @@ public class TunnelControl : MonoBehaviour
                 // 10 the build runs twice as fast.
                 if(DataBase.dataBaseScript.mutantLvlCurrent == 10)
                 {
-                    InvokeRepeating("BuildProgress", 0.001f, 0.05f / 1 * buildAmount);
+                    InvokeRepeating("BuildProgress", 0.001f, 0.05f * buildAmount);
                 }
                 else
                 {
-                    InvokeRepeating("BuildProgress", 0.001f, 0.1f / 1 * buildAmount);
+                    InvokeRepeating("BuildProgress", 0.001f, 0.1f * buildAmount);
                 }
             }                      
             NetworkPlayerCtrl.networkCtrl.CmdBaseBuildEffect(this.gameObject.name, true);

@@ -390,7 +390,7 @@ public class UnitSync : NetworkBehaviour
                             objTrans.position = unitPos;
                         }
 
-                        objTrans.rotation = Quaternion.Lerp(objTrans.rotation, this.unitRot, Time.deltaTime * 15);
+                        objTrans.rotation = Quaternion.Lerp(objTrans.rotation, unitRot, Time.deltaTime * 15);
 
                         animator.SetFloat("lookDirection", Mathf.Lerp(animator.GetFloat("lookDirection"), animLookDir, Time.deltaTime * 15));
                         animator.SetBool("walk", animWalk);
@@ -419,7 +419,7 @@ public class UnitSync : NetworkBehaviour
                     objTrans.position = unitPos;
                 }
 
-                objTrans.rotation = Quaternion.Lerp(objTrans.rotation, this.unitRot, Time.deltaTime * 15);
+                objTrans.rotation = Quaternion.Lerp(objTrans.rotation, unitRot, Time.deltaTime * 15);
 
                 animator.SetBool("zbAttack", zbAttack);
                 animator.SetBool("zbAttacked", zbAttacked);

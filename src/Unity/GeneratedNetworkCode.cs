@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -8,7 +7,6 @@ namespace Unity
 /// <summary>
 /// Serialisation helpers: each array is a UInt16 count followed by its items.
 /// </summary>
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public class GeneratedNetworkCode
 {
     public static int[] _ReadArrayInt32_None(NetworkReader reader)

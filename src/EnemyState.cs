@@ -38,7 +38,7 @@ public class EnemyState : MonoBehaviour
     [HideInInspector] public bool attackBase;
     bool chaseEnemy;
     bool mucusCD;
-    int n;
+    int targetIndex;
     float lagTime2 = 0.5f;
     float knockBack2;
     [HideInInspector] public bool isDead;
@@ -361,7 +361,7 @@ public class EnemyState : MonoBehaviour
                         if (Vector3.Distance(raycast.position, groupState.shootRayOrigin.position) < distanceTemp)
                         {
                             distanceTemp = Vector3.Distance(raycast.position, groupState.shootRayOrigin.position);
-                            n = z;
+                            targetIndex = z;
                         }
                     }
                 }
@@ -395,8 +395,8 @@ public class EnemyState : MonoBehaviour
                 {
                     animator.SetBool("zbRun", true);
                 }
-                targetObject = enemyGroup[n].transform;
-                targetState = enemyGroup[n].GetComponent<PlayerState>();
+                targetObject = enemyGroup[targetIndex].transform;
+                targetState = enemyGroup[targetIndex].GetComponent<PlayerState>();
                 // chaseEnemy keeps the target without rescanning for 15 s (StopChase), or until
                 // the target dies.
                 chaseEnemy = true;
@@ -463,7 +463,7 @@ public class EnemyState : MonoBehaviour
             if (targetState.hp > 0)
             {
                 // Damage lands once per Attack call, that is once per second while in range.
-                enemyGroup[n].GetComponent<PlayerState>().Damaged(damage);
+                enemyGroup[targetIndex].GetComponent<PlayerState>().Damaged(damage);
                 self.LookAt(targetObject);
                 animator.SetBool("zbAttack", true);
             }

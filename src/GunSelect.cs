@@ -33,7 +33,7 @@ public class GunSelect : MonoBehaviour
     //need to build
     private int[] willBuildAmount;
     //记录颜色
-    ColorBlock colorBlock1;
+    ColorBlock colorBlock;
     //最后枪
     GameObject lastGunTemp;
     //地道脚本
@@ -173,17 +173,17 @@ public class GunSelect : MonoBehaviour
             // selectedGun takes the button's name, which CompleteSelect and
             // PlayerControl.SoldierControl then use as the gun key.
             selectedGun = gun.name;
-            colorBlock1 = gun.GetComponent<Button>().colors;
+            colorBlock = gun.GetComponent<Button>().colors;
             // A dark grey 0.3 tint marks the newly chosen button.
-            colorBlock1.normalColor = new Color(0.3f, 0.3f, 0.3f, 1);
-            colorBlock1.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1);
-            gun.GetComponent<Button>().colors = colorBlock1;
-            colorBlock1 = lastGun.GetComponent<Button>().colors;
+            colorBlock.normalColor = new Color(0.3f, 0.3f, 0.3f, 1);
+            colorBlock.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1);
+            gun.GetComponent<Button>().colors = colorBlock;
+            colorBlock = lastGun.GetComponent<Button>().colors;
             // The previously chosen button goes back to the lighter 0.8 grey, which marks it as
             // unselected.
-            colorBlock1.normalColor = new Color(0.8f, 0.8f, 0.8f, 1);
-            colorBlock1.highlightedColor = new Color(0.8f, 0.8f, 0.8f, 1);
-            lastGun.GetComponent<Button>().colors = colorBlock1;
+            colorBlock.normalColor = new Color(0.8f, 0.8f, 0.8f, 1);
+            colorBlock.highlightedColor = new Color(0.8f, 0.8f, 0.8f, 1);
+            lastGun.GetComponent<Button>().colors = colorBlock;
             // lastGun must be updated after both buttons are recoloured, since the second recolour
             // reads the old lastGun.
             lastGun = gun;
@@ -317,19 +317,19 @@ public class GunSelect : MonoBehaviour
     {
         // Resets the current selection to a white 1.0 tint before switching back to the default
         // button.
-        colorBlock1 = lastGun.GetComponent<Button>().colors;
-        colorBlock1.normalColor = new Color(1f, 1f, 1f, 1);
-        colorBlock1.highlightedColor = new Color(1f, 1f, 1f, 1);
-        lastGun.GetComponent<Button>().colors = colorBlock1;
+        colorBlock = lastGun.GetComponent<Button>().colors;
+        colorBlock.normalColor = new Color(1f, 1f, 1f, 1);
+        colorBlock.highlightedColor = new Color(1f, 1f, 1f, 1);
+        lastGun.GetComponent<Button>().colors = colorBlock;
         // lastGunTemp is the button captured in Start. selectedGun is reset to "UMP45" to match
         // it.
         lastGun = lastGunTemp;
         selectedGun = "UMP45";
-        colorBlock1 = lastGun.GetComponent<Button>().colors;
+        colorBlock = lastGun.GetComponent<Button>().colors;
         // Re-marks the default button as selected with the same 0.3 grey that SelectGun uses.
-        colorBlock1.normalColor = new Color(0.3f, 0.3f, 0.3f, 1);
-        colorBlock1.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1);
-        lastGun.GetComponent<Button>().colors = colorBlock1;
+        colorBlock.normalColor = new Color(0.3f, 0.3f, 0.3f, 1);
+        colorBlock.highlightedColor = new Color(0.3f, 0.3f, 0.3f, 1);
+        lastGun.GetComponent<Button>().colors = colorBlock;
     }
     //道具刷新
     public void ItemRefresh()

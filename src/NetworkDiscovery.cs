@@ -254,12 +254,12 @@ public class NetworkDiscovery : MonoBehaviour
         Debug.Log("Got broadcast from [" + fromAddress + "] " + data);
         serverDetected = true;
         broadcastRcv ++;
-        string[] serverInfo0 = fromAddress.Split(':');
-        string[] serverInfo1 = data.Split(':');
+        string[] addressParts = fromAddress.Split(':');
+        string[] dataParts = data.Split(':');
         // Element 3 of the address split on ':' is taken as the IP. A shorter address would throw.
-        serverIpAdress = serverInfo0[3];
-        playerName = serverInfo1[0];
-        version = serverInfo1[1];
+        serverIpAdress = addressParts[3];
+        playerName = dataParts[0];
+        version = dataParts[1];
         // Keeps the first 5 characters of the version. This throws if it is shorter, or if the
         // data has no ':'.
         version = version.Substring(0,5);

@@ -191,8 +191,8 @@ public class NetworkPlayerCtrl : NetworkBehaviour {
 
 
 	[Command]
-	public void CmdMoveGroup (string groupName1, Vector3 groupTargetPos) {
-		serverGroups.FindChild (groupName1).GetComponent<GroupData> ().targetPos = groupTargetPos;
+	public void CmdMoveGroup (string groupName, Vector3 groupTargetPos) {
+		serverGroups.FindChild (groupName).GetComponent<GroupData> ().targetPos = groupTargetPos;
 	}
 	// ---------------------------- CREAT AND SEND GROUP ----------------------------- //
 
@@ -200,8 +200,8 @@ public class NetworkPlayerCtrl : NetworkBehaviour {
 
 	// ---------------------------- START AI ----------------------------- //
 	[Command]
-	public void CmdClientChangeGroupAI (string groupName2, bool isOn) {
-		GroupData getGroup = serverGroups.FindChild (groupName2).GetComponent<GroupData> ();
+	public void CmdClientChangeGroupAI (string groupName, bool isOn) {
+		GroupData getGroup = serverGroups.FindChild (groupName).GetComponent<GroupData> ();
 
 		if (isOn) {
 			for (int i = 0; i < getGroup.group.Count; i++) {

@@ -67,12 +67,12 @@ public class PlayerControl : NetworkBehaviour
 	[HideInInspector]
 	public bool isServerCtrl;
 
-	private int isMoveTouch = - 1;
-	private int tA;
+	private int moveTouchIndex = - 1;
+	private int touchIndex;
 	private int animState = 0;
 	private int returnLimit = 0;
 
-	private float recoilA;
+	private float recoilSteps;
 	public static float sightSpeed = 10.0f;
 	public static float shakeValue = 0.01f;
 	private float followOffsetX;
@@ -250,48 +250,48 @@ public class PlayerControl : NetworkBehaviour
 		{
 			hpDisplay.text = playerState.hp.ToString ();
 			ClientPlayerInfoSendToServer ();
-			for (tA = 0; tA < Input.touchCount; tA++) 
+			for (touchIndex = 0; touchIndex < Input.touchCount; touchIndex++) 
 			{
-				if (Input.GetTouch (tA).phase == TouchPhase.Began) 
+				if (Input.GetTouch (touchIndex).phase == TouchPhase.Began) 
 				{
-					if (Input.GetTouch (tA).position.x < Screen.width * 0.5) 
+					if (Input.GetTouch (touchIndex).position.x < Screen.width * 0.5) 
 					{
-						moveUIfirstPos = Input.GetTouch (tA).position;
-						touchPosition = Input.GetTouch (tA).position;
-						isMoveTouch = tA;
-						if (EventSystem.current.IsPointerOverGameObject (tA)) 
+						moveUIfirstPos = Input.GetTouch (touchIndex).position;
+						touchPosition = Input.GetTouch (touchIndex).position;
+						moveTouchIndex = touchIndex;
+						if (EventSystem.current.IsPointerOverGameObject (touchIndex)) 
 						{
 							
 						}
 					} 
-					else if (Input.GetTouch (tA).position.x >= Screen.width * 0.5) 
+					else if (Input.GetTouch (touchIndex).position.x >= Screen.width * 0.5) 
 					{
-						touchPositionRotate = Input.GetTouch (tA).position;
+						touchPositionRotate = Input.GetTouch (touchIndex).position;
 						if (moveBug) 
 						{
-							isMoveTouch = 1;
+							moveTouchIndex = 1;
 						}
-						if (EventSystem.current.IsPointerOverGameObject (tA)) 
+						if (EventSystem.current.IsPointerOverGameObject (touchIndex)) 
 						{
 							
 						}
 					}
 				}
-				if ((Input.GetTouch (tA).phase == TouchPhase.Moved) || (Input.GetTouch (tA).phase == TouchPhase.Stationary)) 
+				if ((Input.GetTouch (touchIndex).phase == TouchPhase.Moved) || (Input.GetTouch (touchIndex).phase == TouchPhase.Stationary)) 
 				{
-					if (tA == isMoveTouch && !fireTouched) 
+					if (touchIndex == moveTouchIndex && !fireTouched) 
 					{
-						if (Vector2.Distance (Input.GetTouch (tA).position,touchPosition) > 10.0f) 
+						if (Vector2.Distance (Input.GetTouch (touchIndex).position,touchPosition) > 10.0f) 
 						{
-							if (Vector2.Distance (Input.GetTouch (tA).position,moveUIfirstPos) < 80.0f) 
+							if (Vector2.Distance (Input.GetTouch (touchIndex).position,moveUIfirstPos) < 80.0f) 
 							{
-								moveUItransform.position = moveUIoriginalPos + (Input.GetTouch(tA).position - moveUIfirstPos);
+								moveUItransform.position = moveUIoriginalPos + (Input.GetTouch(touchIndex).position - moveUIfirstPos);
 							}
 							else
 							{
-								moveUItransform.position = moveUIoriginalPos + (Input.GetTouch(tA).position - moveUIfirstPos) * (80.0f / Vector2.Distance (Input.GetTouch (tA).position,moveUIfirstPos));
+								moveUItransform.position = moveUIoriginalPos + (Input.GetTouch(touchIndex).position - moveUIfirstPos) * (80.0f / Vector2.Distance (Input.GetTouch (touchIndex).position,moveUIfirstPos));
 							}
-							currentPosition = Input.GetTouch (tA).position - touchPosition;
+							currentPosition = Input.GetTouch (touchIndex).position - touchPosition;
 							currentPositionNor = playerTransform.TransformDirection (currentPosition.x, 0.0f, currentPosition.y);
 							if (Vector3.Angle (playerTransform.forward, currentPositionNor) > 45.0f && Vector3.Angle (playerTransform.forward, currentPositionNor) < 135.0f) 
 							{
@@ -345,17 +345,17 @@ public class PlayerControl : NetworkBehaviour
 							continue;
 						}
 					}
-					if (tA != isMoveTouch) 
+					if (touchIndex != moveTouchIndex) 
 					{
-						if (Input.GetTouch (tA).phase == TouchPhase.Moved && !aimTouch) 
+						if (Input.GetTouch (touchIndex).phase == TouchPhase.Moved && !aimTouch) 
 						{
-							if (Vector2.Distance (Input.GetTouch (tA).position,touchPositionRotate) < 200.0f) 
+							if (Vector2.Distance (Input.GetTouch (touchIndex).position,touchPositionRotate) < 200.0f) 
 							{
-								currentPositionRotate = Input.GetTouch (tA).position - touchPositionRotate;
+								currentPositionRotate = Input.GetTouch (touchIndex).position - touchPositionRotate;
 								cameraTransform.Rotate (-currentPositionRotate.y * Time.deltaTime * sightSpeed, 0.0f, 0.0f);
 								cameraTransform.Rotate (0.0f, currentPositionRotate.x * Time.deltaTime * 1.5f * sightSpeed, 0f, Space.World);
 								playerTransform.Rotate (0.0f, currentPositionRotate.x * Time.deltaTime * 1.5f * sightSpeed, 0.0f);
-								touchPositionRotate = Input.GetTouch (tA).position;
+								touchPositionRotate = Input.GetTouch (touchIndex).position;
 							}
 							if (cameraTransform.eulerAngles.x <= 60.0f) 
 							{
@@ -373,9 +373,9 @@ public class PlayerControl : NetworkBehaviour
 						}
 					}
 				}
-				if (Input.GetTouch (tA).phase == TouchPhase.Ended) 
+				if (Input.GetTouch (touchIndex).phase == TouchPhase.Ended) 
 				{
-					if (tA == isMoveTouch) 
+					if (touchIndex == moveTouchIndex) 
 					{
 						animator.SetBool ("walk", false);
 						animator.SetBool ("walkLeft", false);
@@ -383,14 +383,14 @@ public class PlayerControl : NetworkBehaviour
 						animator.SetBool ("walkBack", false);
 						animator.SetBool ("huWalkShake", false);
 						animState = 0;
-						isMoveTouch = -1;
+						moveTouchIndex = -1;
 						moveBug = false;
 						fireTouched = false;
 						moveUItransform.position = moveUIoriginalPos;
 					}
-					else if ((tA != isMoveTouch) && (isMoveTouch == 1)) 
+					else if ((touchIndex != moveTouchIndex) && (moveTouchIndex == 1)) 
 					{
-						isMoveTouch = 0;
+						moveTouchIndex = 0;
 						moveBug = true;
 						aimTouch = false;
 					}
@@ -819,7 +819,7 @@ public class PlayerControl : NetworkBehaviour
 
 	public void RecoilForce(int recoil)
 	{
-		recoilA = recoil / 0.2f;
+		recoilSteps = recoil / 0.2f;
 		if (cameraTransform.eulerAngles.x <= 60.0f || cameraTransform.eulerAngles.x >= 330.0f) 
 		{
 			cameraTransform.Rotate (-recoil, 0.0f, 0.0f);
@@ -838,7 +838,7 @@ public class PlayerControl : NetworkBehaviour
 	public void RecoilReturning()
 	{
 		returnLimit++;
-		if (returnLimit >= recoilA) 
+		if (returnLimit >= recoilSteps) 
 		{
 			CancelInvoke ("RecoilReturning");
 			returnLimit = 0;

@@ -41,7 +41,7 @@ public class PlayerState : MonoBehaviour
     [HideInInspector]
     public bool isDead = false;
 
-    int n;
+    int targetIndex;
     /// <summary>
     /// Caches the last walk direction sent to the animator so the bools are only rewritten when the
     /// direction changes. 0 means standing.
@@ -50,7 +50,7 @@ public class PlayerState : MonoBehaviour
 
     int ammoDefault;
     float lookDir;
-    float lookDir2;
+    float smoothLookDir;
     float hpDefault;
 
     List<GameObject> detectedEnemy;
@@ -92,7 +92,7 @@ public class PlayerState : MonoBehaviour
     bool isBacking = false;                         //战术攻击中
     bool aiControlled = true;
     bool isReloading = false;
-    bool isReloading2 = false;
+    bool gunReloading = false;
 
     Vector3 navDir;
 
@@ -152,8 +152,8 @@ public class PlayerState : MonoBehaviour
 
             if (aiControlled == true && lerpLookDir == true)
             {
-                lookDir2 = Mathf.Lerp(animator.GetFloat("lookDirection"), lookDir, Time.deltaTime * 6f);
-                animator.SetFloat("lookDirection", lookDir2);
+                smoothLookDir = Mathf.Lerp(animator.GetFloat("lookDirection"), lookDir, Time.deltaTime * 6f);
+                animator.SetFloat("lookDirection", smoothLookDir);
             }
         }
     }
@@ -390,8 +390,8 @@ public class PlayerState : MonoBehaviour
                     if (Vector3.Distance(shootRayOrigin.position, groupState.raycast.position) < distanceTemp)
                     {
                         distanceTemp = Vector3.Distance(shootRayOrigin.position, groupState.raycast.position);
-                        // n indexes enemyGroup, not detectedEnemy. Later code reads enemyGroup[n].
-                        n = i;
+                        // The index is into enemyGroup, not detectedEnemy, as the code below reads enemyGroup[targetIndex].
+                        targetIndex = i;
                     }
                 }
             }
@@ -408,7 +408,7 @@ public class PlayerState : MonoBehaviour
 
                 // Reloads only when idle, not already waiting, not mid-animation, and not full.
                 // The wait is 3–5 s, since Random.Range with ints excludes the 6.
-                if (isReloading == false && isReloading2 == false && gunScript.ammo < ammoDefault)
+                if (isReloading == false && gunReloading == false && gunScript.ammo < ammoDefault)
                 {
                     StartCoroutine("AIReload");
                     isReloading = true;
@@ -420,7 +420,7 @@ public class PlayerState : MonoBehaviour
                 isReloading = false;
 
                 //反人类战术攻击部分
-                if (Vector3.Distance(enemyGroup[n].transform.position, selfTransform.position) < 15 && groupAIEnabled == true)
+                if (Vector3.Distance(enemyGroup[targetIndex].transform.position, selfTransform.position) < 15 && groupAIEnabled == true)
                 {
                     for (int i = 0; i < detectedEnemy.Count; i++)
                     {
@@ -489,7 +489,7 @@ public class PlayerState : MonoBehaviour
                 lerpLookDir = true;
 
                 nav.angularSpeed = 0f;
-                finalRotation = Quaternion.LookRotation(enemyGroup[n].transform.position - selfTransform.position);
+                finalRotation = Quaternion.LookRotation(enemyGroup[targetIndex].transform.position - selfTransform.position);
 
                 // Maps pitch to the aim blend: 0..60° down gives 0..-1, and 330..360° up gives
                 // 1..0. Pitches between 60 and 330 keep the previous lookDir.
@@ -513,7 +513,7 @@ public class PlayerState : MonoBehaviour
                 // Fires only once facing within 15° of the target.
                 if (Quaternion.Angle(selfTransform.rotation, finalRotation) <= 15)      //用于检测是否已经朝向目标
                 {
-                    gunScript.AIFire(shootRayOrigin.position, enemyGroup[n].GetComponent<EnemyState>().raycast.position);
+                    gunScript.AIFire(shootRayOrigin.position, enemyGroup[targetIndex].GetComponent<EnemyState>().raycast.position);
                 }
                 else
                 {
@@ -567,12 +567,12 @@ public class PlayerState : MonoBehaviour
 
     public void SetReloadF()
     {
-        isReloading2 = false;
+        gunReloading = false;
     }
 
     public void SetReloadT()
     {
-        isReloading2 = true;
+        gunReloading = true;
     }
 
     /// <summary>

@@ -83,8 +83,8 @@ public class EnemyState : MonoBehaviour
             hpDefault = 1200 * DataBase.dataBaseScript.mutantLvlCurrent;
             if(DataBase.dataBaseScript.mutantLvlCurrent<10)
             {
-                // The division is done in float because damage is a float field, so level 3 gives
-                // 7.14 before rounding to 7.
+                // The division is done in whole numbers before it reaches the float field, so
+                // level 3 gives 100/14 = 7 and the rounding leaves it as it is.
                 damage = 100/(20-DataBase.dataBaseScript.mutantLvlCurrent*2);
                 damage = Mathf.Round(damage);
             }
@@ -114,7 +114,8 @@ public class EnemyState : MonoBehaviour
         if(nav.enabled)
         {
             // While knocked back the agent does not drive position (updatePosition is off in Lag),
-            // so the body is pushed 200 units away from the hit source on the XZ plane each frame.
+            // so the body is pushed away from the hit source on the XZ plane each frame, with a
+            // force of 200.
             if(backing)
             {
                 rigid.AddForce(new Vector3((transform.position - knockBackDir2).normalized.x * 200, 0, (transform.position - knockBackDir2).normalized.z * 200));

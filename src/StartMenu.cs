@@ -256,8 +256,7 @@ public class StartMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Discovery is initialised, then broadcast, then the host starts, each 0.1s apart; the order
-    /// is kept.
+    /// Discovery is initialised, then broadcast, then the host starts, each 0.1s apart.
     /// </summary>
     private IEnumerator StartAsServerDelay()
     {

@@ -493,7 +493,7 @@ public class UnitSync : NetworkBehaviour
 
     /// <summary>
     /// Waits half a second before building the client soldier. Everything read below (startPos,
-    /// isPlayerObj, unitNetID, playerName) is set by the ClientRpc calls further down, so those
+    /// isPlayerObj, unitNetID, playerName) is set by the ClientRpc calls above, so those
     /// calls must have arrived by then.
     /// </summary>
     IEnumerator ClientCreatDelay()
